@@ -1,0 +1,36 @@
+using ReactiveUI;
+using Splat;
+using System;
+using System.Windows;
+
+namespace Plugin.PelnoLor.App.Wpf.Converters
+{
+    public class TrueToHiddenConverter : IBindingTypeConverter, IEnableLogger
+    {
+        public int GetAffinityForObjects(Type fromType, Type toType)
+        {
+            if (fromType == typeof(bool) && toType == typeof(Visibility))
+            {
+                return 100;
+            }
+
+            return 0;
+        }
+
+        public bool TryConvert(object @from, Type toType, object conversionHint, out object result)
+        {
+            if (from is bool)
+            {
+                bool boolean = (bool)from;
+                result = boolean ? Visibility.Hidden : Visibility.Visible;
+                return true;
+            }
+            else
+            {
+                result = Visibility.Visible;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Clients.PelnoLor.Base;
+using Newtonsoft.Json;
+
+namespace Clients.PelnoLor.ResponceContent
+{
+    public class CreatePurchaseAttributeResponseContent : BasePelnoLorResponceContent
+    {
+        [JsonProperty(PropertyName = "create_date")]
+        public string CreateDate { get; set; }
+
+        [JsonProperty(PropertyName = "description")]
+        public string Description { get; set; }
+
+        [JsonProperty(PropertyName = "alias")]
+        public string Alias { get; set; }
+
+        [JsonProperty(PropertyName = "value_type")]
+        public string ValueType { get; set; }
+
+        [JsonProperty(PropertyName = "id")]
+        public int Id { get; set; }
+    }
+}

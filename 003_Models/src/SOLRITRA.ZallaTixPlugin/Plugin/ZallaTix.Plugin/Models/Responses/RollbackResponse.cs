@@ -1,0 +1,7 @@
+namespace ZallaTix.Sdk.Models
+{
+    public class RollbackResponse
+    {
+
+    }
+}
