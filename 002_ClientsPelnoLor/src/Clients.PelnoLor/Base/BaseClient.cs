@@ -6,7 +6,7 @@ using TerminalMonitoring.Sdk.Interfaces;
 using Clients.PelnoLor.Interfaces;
 using RestSharp.Authenticators;
 using RestSharp.Serializers.NewtonsoftJson;
-using Clients.PelnoLor.DelegatingHandler;
+using Clients.General.HttpClient.DelegatingHandlers;
 using System.Net;
 
 namespace Clients.PelnoLor.Base

@@ -33,6 +33,8 @@ namespace Clients.PelnoLor.Clients
         private const string UriPathForGetUserAttributes = "api/v2/users/attributes/get-values-by-user";
         private const string UriPathForAddCustomVars = "api/v2/users/custom-vars/add";
         private const string UriPathForMarketingActions = "api/v2/marketing-actions/list";
+        private const string UriPathForCheckinStart = "api/v2/users/checkin/start";
+        private const string UriPathForCheckinStop = "api/v2/users/checkin/stop";
         private const int HistoryDefaultValue = 1;
 
         public UserClient(ILoginClient loginClient, ILogger logger, IRequestItemProcessingService processingService, IAppCache appCache)
@@ -582,6 +584,57 @@ namespace Clients.PelnoLor.Clients
                     Logger.Error(ex, "An error occurred while getting user shares: {ErrorMessage}", ex.Message);
 
                     var response = new RestResponse<MarketingActionsResponceContent>
+                    {
+                        ErrorException = ex,
+                        ErrorMessage = ex.Message
+                    };
+
+                    return response;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks the client as checked in at the store department
+        /// </summary>
+        /// <param name="user_phone">The phone number of the client in the E.164 format</param>
+        public RestResponse<BasePelnoLorResponceContent> CheckinStart(string user_phone)
+        {
+            return Checkin(UriPathForCheckinStart, user_phone);
+        }
+
+        /// <summary>
+        /// Ends the check-in of the client at the store department
+        /// </summary>
+        /// <param name="user_phone">The phone number of the client in the E.164 format</param>
+        public RestResponse<BasePelnoLorResponceContent> CheckinStop(string user_phone)
+        {
+            return Checkin(UriPathForCheckinStop, user_phone);
+        }
+
+        private RestResponse<BasePelnoLorResponceContent> Checkin(string uriPath, string user_phone)
+        {
+            var pelnolorConfig = LoginClient.Config;
+            using (var restClient = CreateClient(pelnolorConfig, LoginClient))
+            {
+                try
+                {
+                    var request = new RestRequest
+                    {
+                        Resource = uriPath,
+                        Method = Method.Get
+                    };
+
+                    request.AddParameter("user_phone", user_phone);
+                    request.AddParameterIfNotNull("store_department_id", pelnolorConfig.StoreDepartmentId);
+
+                    return restClient.Execute<BasePelnoLorResponceContent>(request, Logger);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error(ex, "An error occurred while changing the user's check-in: {ErrorMessage}", ex.Message);
+
+                    var response = new RestResponse<BasePelnoLorResponceContent>
                     {
                         ErrorException = ex,
                         ErrorMessage = ex.Message

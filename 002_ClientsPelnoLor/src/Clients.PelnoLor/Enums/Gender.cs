@@ -1,0 +1,9 @@
+namespace Clients.PelnoLor.Enums
+{
+    public enum Gender
+    {
+        Unknown = 0,
+        Male = 1,
+        Female = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace Clients.PelnoLor.Enums
+{
+    public enum PelnoLorStatus
+    {
+        Error,
+        Ok
+    }
+}

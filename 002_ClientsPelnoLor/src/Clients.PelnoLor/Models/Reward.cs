@@ -1,0 +1,17 @@
+using System.Collections.ObjectModel;
+using Newtonsoft.Json;
+
+namespace Clients.PelnoLor.Models
+{
+    public class Reward
+    {
+        [JsonProperty("type")]
+        public string Type { get; set; }
+
+        [JsonProperty("amount")]
+        public decimal Amount { get; set; }
+
+        [JsonProperty("gifts")]
+        public ReadOnlyCollection<Gift> Gifts { get; set; }
+    }
+}

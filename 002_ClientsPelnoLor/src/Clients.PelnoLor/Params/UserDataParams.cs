@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace Clients.PelnoLor.Params
+{
+    public enum CreateUserParam
+    {
+        [EnumMember(Value = "name")] FirstName,
+        [EnumMember(Value = "surname")] LastName,
+        [EnumMember(Value = "middle_name")] MiddleName,
+        [EnumMember(Value = "birth_date")] BirthDate,
+        [EnumMember(Value = "sex")] Sex,
+        [EnumMember(Value = "email")] Email
+    }
+
+    public enum UpdateUserParam
+    {
+        [EnumMember(Value = "name")] FirstName,
+        [EnumMember(Value = "surname")] LastName,
+        [EnumMember(Value = "middle_name")] MiddleName,
+        [EnumMember(Value = "birth_date")] BirthDate,
+        [EnumMember(Value = "sex")] Sex
+    }
+}

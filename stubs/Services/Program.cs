@@ -1,0 +1,38 @@
+// Stand-in for the servers that can't be had here (see StubServer.cs): runs them on 127.0.0.1.
+using System;
+using System.Threading;
+
+namespace Stubs.Services
+{
+    public static class Program
+    {
+        /// <summary>
+        /// Stubs.Services PORT [DEPARTMENT_ID:KEY:PIN ...]
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1 || !int.TryParse(args[0], out var port))
+            {
+                Console.Error.WriteLine("usage: Stubs.Services PORT [DEPARTMENT_ID:KEY:PIN ...]");
+                return 2;
+            }
+
+            using (var server = new StubServer(port, Console.Out))
+            {
+                for (var i = 1; i < args.Length; i++)
+                {
+                    var parts = args[i].Split(':');
+                    server.PelnoLor.AddDepartment(parts[0], parts[1], parts[2], $"Department {parts[0]}");
+                }
+
+                server.Start();
+                Console.WriteLine($"Listening on {server.BaseUrl}");
+                var stop = new ManualResetEventSlim();
+                Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
+                stop.Wait();
+            }
+
+            return 0;
+        }
+    }
+}
