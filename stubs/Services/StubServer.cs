@@ -1,5 +1,5 @@
-// Stand-in for the servers that the program talks to and that can't be had here: the PelnoLor loyalty API,
-// on 127.0.0.1 and one port. It keeps what it is sent in memory, answers from that, and prints each request.
+// Stand-in for the servers that the program talks to and that can't be had here: the PelnoLor loyalty API and the
+// QuickPay payment API, on 127.0.0.1 and one port. It keeps what it is sent in memory, answers from that, and prints each request.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -51,12 +51,15 @@ namespace Stubs.Services
             _log = log ?? TextWriter.Null;
             _listener.Prefixes.Add(BaseUrl);
             PelnoLor = new PelnoLorApi();
+            QuickPay = new QuickPayApi();
             _handlers.Add(PelnoLor.Handle);
+            _handlers.Add(QuickPay.Handle);
         }
 
         public int Port { get; }
         public string BaseUrl => $"http://127.0.0.1:{Port}/";
         public PelnoLorApi PelnoLor { get; }
+        public QuickPayApi QuickPay { get; }
 
         /// <summary>Every request taken so far.</summary>
         public IReadOnlyList<StubRequest> Requests

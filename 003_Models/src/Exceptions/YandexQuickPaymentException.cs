@@ -4,6 +4,13 @@ namespace ZallaTix.Sdk.Exceptions
 {
     public class YandexQuickPaymentException : Exception
     {
+        public const string PAYMENT_RETRY_LIMIT_EXCEEDED = nameof(PAYMENT_RETRY_LIMIT_EXCEEDED);
+        public const string CONNECTION_ERROR = nameof(CONNECTION_ERROR);
+        public const string INVALID_PAYMENT_TOKEN = nameof(INVALID_PAYMENT_TOKEN);
+        public const string INVALID_ROLLBACK = nameof(INVALID_ROLLBACK);
+        public const string INVALID_PAYMENT = nameof(INVALID_PAYMENT);
+        public const string UNKNOWN = nameof(UNKNOWN);
+
         public string FailedReasonCode { get; }
         
         public YandexQuickPaymentException() { }
@@ -12,9 +19,9 @@ namespace ZallaTix.Sdk.Exceptions
 
         public YandexQuickPaymentException(string message, Exception inner) : base(message, inner) { }
         
-        public YandexQuickPaymentException(string failedReasonCode, string message) : base(message)
+        public YandexQuickPaymentException(string code, string message) : base(message)
         {
-            FailedReasonCode = failedReasonCode;
+            FailedReasonCode = code;
         }
 
         public YandexQuickPaymentException(string failedReasonCode, string message, Exception inner) : base(message, inner)

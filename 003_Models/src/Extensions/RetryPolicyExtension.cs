@@ -9,6 +9,7 @@ using ZallaTix.Sdk.Enums;
 using ZallaTix.Sdk.Exceptions;
 using ZallaTix.Sdk.Interfaces;
 using ZallaTix.Sdk.Models;
+using ZallaTix.Sdk.Processors;
 
 namespace ZallaTix.Sdk.Extensions
 {

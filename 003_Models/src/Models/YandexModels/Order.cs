@@ -105,7 +105,7 @@ namespace ZallaTix.Sdk.Models.YandexModels
                     
                     if (string.IsNullOrWhiteSpace(stringValue))
                     {
-                        return ReasonCode.UNKNOWN;
+                        return Enums.ReasonCode.UNKNOWN;
                     }
 
                     if (Enum.TryParse<ReasonCode>(stringValue, true, out var parsedEnum))
@@ -113,7 +113,7 @@ namespace ZallaTix.Sdk.Models.YandexModels
                         return parsedEnum;
                     }
 
-                    return ReasonCode.UNKNOWN;
+                    return Enums.ReasonCode.UNKNOWN;
                 }
 
                 return base.ReadJson(reader, objectType, existingValue, serializer);

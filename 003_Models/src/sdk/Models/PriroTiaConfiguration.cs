@@ -5,10 +5,10 @@ namespace ZallaTix.Sdk.Models
     public class PriroTiaConfiguration
     {
         [JsonProperty("server")]
-        public string Server => "https://pay.yandex.ru";
+        public string Server { get; set; } = "https://pay.yandex.ru";
 
         [JsonProperty("authorization_token")]
-        public string AuthorizationToken => "<AUTHORIZATION_TOKEN>";
+        public string AuthorizationToken { get; set; } = "<AUTHORIZATION_TOKEN>";
 
         [JsonProperty("branch_id")]
         public string BranchId { get; set; }

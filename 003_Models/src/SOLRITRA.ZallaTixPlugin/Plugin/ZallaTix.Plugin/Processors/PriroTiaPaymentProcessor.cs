@@ -288,7 +288,7 @@ namespace ZallaTix.Sdk.Processors
             return transaction;
         }
 
-        private YandexTransaction CheckStatus(YandexTransaction transaction)
+        internal YandexTransaction CheckStatus(YandexTransaction transaction)
         {
             try
             {
