@@ -1,41 +1,118 @@
-// Stand-in for iikoFront itself: a plain in-memory host with orders, payment types and their payment systems, edit
-// sessions that apply their edits when submitted, and a view manager that answers popups as it was told.
+// Stand-in for iikoFront itself: a plain in-memory host with orders and their items, payments, tables and external
+// data; payment types with their payment system keys; users and their shifts; edit sessions that apply their edits when
+// submitted; notifications as Rx subjects that the host fires; plugin-menu and order-screen buttons that the host can
+// press; a view manager that answers popups as it was told.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Subjects;
+using Resto.Front.Api.Data.Brd;
+using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Organization;
+using Resto.Front.Api.Data.Organization.Sections;
 using Resto.Front.Api.Data.Payments;
+using Resto.Front.Api.Data.Screens;
 using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Editors;
 using Resto.Front.Api.Editors.Stubs;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.Extensions;
+using Resto.Front.Api.OperationContexts;
 using Resto.Front.Api.UI;
 
 namespace Resto.Front.Api.InMemory
 {
-    public class OrderItem
+    public class Product : IProduct
     {
         public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; }
         public decimal Price { get; set; }
+        public decimal VatPercent { get; set; }
+    }
+
+    public class ItemComment : IOrderItemComment
+    {
+        public string Comment { get; set; }
+        public bool Deleted { get; set; }
+    }
+
+    public class OrderItem : IOrderCookingItem
+    {
+        public Guid Id { get; } = Guid.NewGuid();
+        public Product Product { get; set; }
+        public string Name { get => Product?.Name; set => Product = new Product { Name = value }; }
+        public decimal Price { get; set; }
         public decimal Amount { get; set; } = 1;
+        public decimal ResultSum => Price * Amount;
+        public OrderItemStatus Status { get; set; }
+        public ItemComment Comment { get; set; }
+        IProduct IOrderCookingItem.Product => Product;
+        IOrderItemComment IOrderCookingItem.Comment => Comment;
+    }
+
+    public class RestaurantSection : IRestaurantSection
+    {
+        public string Name { get; set; }
+        public bool OrderItemCommentsEnabled { get; set; } = true;
+    }
+
+    public class Table : ITable
+    {
+        public RestaurantSection RestaurantSection { get; set; } = new RestaurantSection { Name = "Hall" };
+        IRestaurantSection ITable.RestaurantSection => RestaurantSection;
+    }
+
+    public class Terminal : ITerminal
+    {
+        public Guid Id { get; } = Guid.NewGuid();
+        public string Name { get; set; } = "Terminal 1";
     }
 
     public class Order : IOrder
     {
         public Guid Id { get; } = Guid.NewGuid();
         public int Number { get; set; }
+        public OrderStatus Status { get; set; }
+        public DateTime OpenTime { get; set; } = DateTime.Now;
+        public DateTime? CloseTime { get; set; }
+        public Guid LastChangedTerminalId { get; set; }
+        public User Waiter { get; set; }
         public List<OrderItem> Items { get; } = new List<OrderItem>();
+        public List<Table> Tables { get; } = new List<Table>();
         public List<PaymentItem> PaymentItems { get; } = new List<PaymentItem>();
         public Dictionary<string, string> ExternalData { get; } = new Dictionary<string, string>();
-        public decimal ResultSum => Items.Sum(item => item.Price * item.Amount);
+        public decimal ResultSum => Items.Sum(item => item.ResultSum);
+        IUser IOrder.Waiter => Waiter;
+        IReadOnlyList<IOrderItem> IOrder.Items => Items.ToList();
+        IReadOnlyList<ITable> IOrder.Tables => Tables.ToList();
         public IReadOnlyList<IPaymentItem> Payments => PaymentItems.ToList();
+    }
+
+    public class Phone : IPhone
+    {
+        public string Value { get; set; }
+    }
+
+    public class Client : IClient
+    {
+        public string Name { get; set; }
+        public List<Phone> Phones { get; } = new List<Phone>();
+        IReadOnlyList<IPhone> IClient.Phones => Phones.ToList();
+    }
+
+    public class DeliveryOrder : Order, IDeliveryOrder
+    {
+        public Client Client { get; set; }
+        IClient IDeliveryOrder.Client => Client;
     }
 
     public class PaymentItem : IPaymentItem
     {
         public Guid Id { get; } = Guid.NewGuid();
+        public bool IsExternal { get; set; } = true;
         public decimal Sum { get; set; }
         public IPaymentType Type { get; set; }
         public PaymentStatus Status { get; set; }
@@ -52,15 +129,34 @@ namespace Resto.Front.Api.InMemory
     {
         public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; }
+        public string Code { get; set; }
+        public bool IsSessionOpen { get; set; }
+    }
+
+    internal class Screen : IOrderEditScreen, IPaymentScreen, IUnknownScreen
+    {
+        public IOrder Order { get; set; }
+        public Guid OrderId => Order?.Id ?? Guid.Empty;
+    }
+
+    internal class OperationContext : INavigatingToPaymentScreenOperationContext
+    {
+    }
+
+    internal class SubmittedEntities : ISubmittedEntities
+    {
+        public IReadOnlyList<Guid> ChangedOrderIds { get; set; }
     }
 
     public class EditSession : IEditSession
     {
-        internal readonly List<Action<InMemoryFront>> Edits = new List<Action<InMemoryFront>>();
+        internal readonly List<(Guid OrderId, Action<Order> Edit)> Edits = new List<(Guid, Action<Order>)>();
 
         public bool HasChanges => Edits.Count > 0;
 
-        private void Edit(IOrderStub order, Action<Order> edit) => Edits.Add(front => edit(front.FindOrder(order.Id)));
+        private void Edit(IOrderStub order, Action<Order> edit) => Edits.Add((order.Id, edit));
+
+        private static OrderItem Item(Order order, IOrderItemStub item) => order.Items.Single(i => i.Id == item.Id);
 
         public IPaymentItemStub AddExternalPaymentItem(decimal sum, bool isProcessed, ExternalPaymentItemAdditionalData additionalData,
             object secureData, IPaymentType paymentType, IOrderStub order)
@@ -73,8 +169,20 @@ namespace Resto.Front.Api.InMemory
         public void ChangePaymentItemSum(decimal sum, decimal tipSum, decimal totalSum, IPaymentItemStub paymentItem, IOrderStub order) =>
             Edit(order, o => o.PaymentItems.Single(p => p.Id == paymentItem.Id).Sum = sum);
 
+        public void DeleteExternalPaymentItem(IPaymentItemStub paymentItem, IOrderStub order) =>
+            Edit(order, o => o.PaymentItems.RemoveAll(p => p.Id == paymentItem.Id));
+
         public void AddOrderExternalData(string key, string value, bool isPublic, IOrderStub order) =>
             Edit(order, o => o.ExternalData[key] = value);
+
+        public void ChangeOrderItemComment(string comment, IOrderStub order, IOrderItemStub orderItem) =>
+            Edit(order, o => Item(o, orderItem).Comment = new ItemComment { Comment = comment });
+
+        public void DeleteOrderItemComment(IOrderStub order, IOrderItemStub orderItem) =>
+            Edit(order, o => Item(o, orderItem).Comment = null);
+
+        public void DeletePrintedOrderItemComment(IOrderStub order, IOrderItemStub orderItem) =>
+            Edit(order, o => Item(o, orderItem).Comment.Deleted = true);
     }
 
     /// <summary>Answers each popup as the host was told; keeps what it showed.</summary>
@@ -82,7 +190,85 @@ namespace Resto.Front.Api.InMemory
     {
         public List<string> Shown { get; } = new List<string>();
 
+        /// <summary>Who answers a permission popup; null answers it as cancelled.</summary>
+        public User PermissionUser { get; set; }
+
         public void ShowOkPopup(string title, string message) => Shown.Add($"{title}: {message}");
+
+        public void ShowErrorPopup(string message) => Shown.Add(message);
+
+        public IUser ShowCheckPermissionPopup(string permissionCode)
+        {
+            Shown.Add($"permission {permissionCode}");
+            return PermissionUser;
+        }
+    }
+
+    public class Log : ILog
+    {
+        public List<string> Lines { get; } = new List<string>();
+
+        public void Info(string message)
+        {
+            lock (Lines) Lines.Add(message);
+        }
+
+        public void InfoFormat(string format, params object[] args) =>
+            Info(args.Length == 0 ? format : $"{format} {string.Join(" ", args)}");
+
+        public void Error(string message) => Info(message);
+    }
+
+    public class HandledNotification<T> : IHandledNotification<T>
+    {
+        private readonly List<Func<T, bool>> _handlers = new List<Func<T, bool>>();
+
+        public IDisposable Subscribe(Func<T, bool> handler)
+        {
+            lock (_handlers) _handlers.Add(handler);
+            return Disposable.Create(() => { lock (_handlers) _handlers.Remove(handler); });
+        }
+
+        public int Count
+        {
+            get { lock (_handlers) return _handlers.Count; }
+        }
+
+        /// <summary>Gives the value to each handler until one takes it.</summary>
+        public bool Fire(T value)
+        {
+            List<Func<T, bool>> handlers;
+            lock (_handlers) handlers = _handlers.ToList();
+            return handlers.Any(handler => handler(value));
+        }
+    }
+
+    public class Notifications : INotificationService
+    {
+        public Subject<EntityChangedEventArgs<IOrder>> OrderChanged { get; } = new Subject<EntityChangedEventArgs<IOrder>>();
+        public Subject<EntityChangedEventArgs<IDeliveryOrder>> DeliveryOrderChanged { get; } = new Subject<EntityChangedEventArgs<IDeliveryOrder>>();
+        public Subject<(IOrder order, Guid orderId, IUser user)> OrderStorned { get; } = new Subject<(IOrder, Guid, IUser)>();
+        public Subject<(IPaymentScreen screen, IViewManager viewManager)> PaymentScreenUpdated { get; } = new Subject<(IPaymentScreen, IViewManager)>();
+        public Subject<(IOrder order, IPointOfSale pointOfSale, IOperationService operationService, IViewManager viewManager,
+            INavigatingToPaymentScreenOperationContext context)> NavigatingToPaymentScreen { get; } =
+            new Subject<(IOrder, IPointOfSale, IOperationService, IViewManager, INavigatingToPaymentScreenOperationContext)>();
+        public Subject<IScreen> ScreenChanged { get; } = new Subject<IScreen>();
+        public Subject<(CultureInfo oldCulture, CultureInfo newCulture)> CurrentCultureChanged { get; } = new Subject<(CultureInfo, CultureInfo)>();
+        public Subject<(IUser user, bool isOpened)> PersonalSessionChanged { get; } = new Subject<(IUser, bool)>();
+        public HandledNotification<(string barcode, IOrder order, IOperationService operationService, IViewManager viewManager)> OrderEditBarcodeScanned { get; } =
+            new HandledNotification<(string, IOrder, IOperationService, IViewManager)>();
+
+        IObservable<EntityChangedEventArgs<IOrder>> INotificationService.OrderChanged => OrderChanged;
+        IObservable<EntityChangedEventArgs<IDeliveryOrder>> INotificationService.DeliveryOrderChanged => DeliveryOrderChanged;
+        IObservable<(IOrder order, Guid orderId, IUser user)> INotificationService.OrderStorned => OrderStorned;
+        IObservable<(IPaymentScreen screen, IViewManager viewManager)> INotificationService.PaymentScreenUpdated => PaymentScreenUpdated;
+        IObservable<(IOrder order, IPointOfSale pointOfSale, IOperationService operationService, IViewManager viewManager,
+            INavigatingToPaymentScreenOperationContext context)> INotificationService.NavigatingToPaymentScreen => NavigatingToPaymentScreen;
+        IObservable<IScreen> INotificationService.ScreenChanged => ScreenChanged;
+        IObservable<(CultureInfo oldCulture, CultureInfo newCulture)> INotificationService.CurrentCultureChanged => CurrentCultureChanged;
+        IObservable<(IUser user, bool isOpened)> INotificationService.PersonalSessionChanged => PersonalSessionChanged;
+        IHandledNotification<(string barcode, IOrder order, IOperationService operationService, IViewManager viewManager)> INotificationService.OrderEditBarcodeScanned =>
+            OrderEditBarcodeScanned;
     }
 
     public class InMemoryFront : IOperationService
@@ -92,21 +278,72 @@ namespace Resto.Front.Api.InMemory
 
         public List<Order> Orders { get; } = new List<Order>();
         public List<PaymentType> PaymentTypes { get; } = new List<PaymentType>();
-        public User Cashier { get; } = new User { Name = "Cashier" };
+        public List<Product> Products { get; } = new List<Product>();
+        public Terminal Terminal { get; } = new Terminal();
+        public User Cashier { get; } = new User { Name = "Cashier", Code = "79000000000" };
+        public User CurrentUser { get; set; }
         public ViewManager ViewManager { get; } = new ViewManager();
+        public Notifications Notifications { get; } = new Notifications();
+        public Log Log { get; } = new Log();
+        public List<string> Messages { get; } = new List<string>();
+        public Dictionary<string, Action<(IViewManager viewManager, IReceiptPrinter printer)>> PluginMenuButtons { get; } =
+            new Dictionary<string, Action<(IViewManager, IReceiptPrinter)>>();
+        public Dictionary<string, Action<(IOrder order, IOperationService operationService, IViewManager viewManager)>> OrderEditButtons { get; } =
+            new Dictionary<string, Action<(IOrder, IOperationService, IViewManager)>>();
 
         /// <summary>Payment systems that plugins tried to register.</summary>
         public List<IPaymentProcessor> RefusedPaymentSystems { get; } = new List<IPaymentProcessor>();
 
-        public Order AddOrder(params (string Name, decimal Price, decimal Amount)[] items)
+        public InMemoryFront()
+        {
+            CurrentUser = Cashier;
+        }
+
+        /// <summary>Makes this host the one that plugins see through <see cref="PluginContext"/>.</summary>
+        public InMemoryFront Install()
+        {
+            PluginContext.Operations = this;
+            PluginContext.Notifications = Notifications;
+            PluginContext.Log = Log;
+            return this;
+        }
+
+        private TOrder Add<TOrder>(TOrder order, (string Name, decimal Price, decimal Amount)[] items) where TOrder : Order
         {
             lock (_sync)
             {
-                var order = new Order { Number = _nextNumber++ };
-                order.Items.AddRange(items.Select(i => new OrderItem { Name = i.Name, Price = i.Price, Amount = i.Amount }));
+                order.Number = _nextNumber++;
+                order.LastChangedTerminalId = Terminal.Id;
+                order.Waiter = CurrentUser;
+                order.Tables.Add(new Table());
+                order.Items.AddRange(items.Select(i => new OrderItem { Product = ProductNamed(i.Name, i.Price), Price = i.Price, Amount = i.Amount }));
                 Orders.Add(order);
-                return order;
             }
+
+            return order;
+        }
+
+        private Product ProductNamed(string name, decimal price)
+        {
+            var product = Products.FirstOrDefault(p => p.Name == name);
+            if (product == null)
+                Products.Add(product = new Product { Name = name, Price = price, VatPercent = 20 });
+            return product;
+        }
+
+        /// <summary>A new order with its items, as the cashier makes it.</summary>
+        public Order AddOrder(params (string Name, decimal Price, decimal Amount)[] items)
+        {
+            var order = Add(new Order(), items);
+            Notifications.OrderChanged.OnNext(new EntityChangedEventArgs<IOrder>(order, EntityEventType.Created));
+            return order;
+        }
+
+        public DeliveryOrder AddDeliveryOrder(Client client, params (string Name, decimal Price, decimal Amount)[] items)
+        {
+            var order = Add(new DeliveryOrder { Client = client }, items);
+            Notifications.DeliveryOrderChanged.OnNext(new EntityChangedEventArgs<IDeliveryOrder>(order, EntityEventType.Created));
+            return order;
         }
 
         public PaymentType AddPaymentType(string name, string paymentSystemKey = null)
@@ -114,6 +351,60 @@ namespace Resto.Front.Api.InMemory
             var type = new PaymentType { Name = name, PaymentSystemKey = paymentSystemKey };
             lock (_sync) PaymentTypes.Add(type);
             return type;
+        }
+
+        /// <summary>Pays the rest of the order with the payment type and closes it.</summary>
+        public void CloseOrder(Order order, PaymentType paymentType)
+        {
+            lock (_sync)
+            {
+                var rest = order.ResultSum - order.PaymentItems.Sum(p => p.Sum);
+                if (rest > 0)
+                    order.PaymentItems.Add(new PaymentItem { Sum = rest, Type = paymentType, IsExternal = paymentType.PaymentSystemKey != null });
+                order.PaymentItems.ForEach(p => p.Status = PaymentStatus.Processed);
+                order.Status = OrderStatus.Closed;
+                order.CloseTime = DateTime.Now;
+            }
+
+            if (order is DeliveryOrder delivery)
+                Notifications.DeliveryOrderChanged.OnNext(new EntityChangedEventArgs<IDeliveryOrder>(delivery, EntityEventType.Updated));
+            else
+                Notifications.OrderChanged.OnNext(new EntityChangedEventArgs<IOrder>(order, EntityEventType.Updated));
+        }
+
+        /// <summary>Returns the payments of a closed order.</summary>
+        public void StornoOrder(Order order)
+        {
+            lock (_sync)
+            {
+                order.PaymentItems.ForEach(p => p.Status = PaymentStatus.Storned);
+                order.Status = OrderStatus.New;
+            }
+
+            Notifications.OrderStorned.OnNext((order, order.Id, CurrentUser));
+        }
+
+        public void OpenOrderEditScreen(Order order) => Notifications.ScreenChanged.OnNext(new Screen { Order = order });
+
+        public void GoToPaymentScreen(Order order)
+        {
+            Notifications.NavigatingToPaymentScreen.OnNext((order, null, this, ViewManager, new OperationContext()));
+            Notifications.PaymentScreenUpdated.OnNext((new Screen { Order = order }, ViewManager));
+        }
+
+        public bool ScanBarcode(string barcode, Order order) =>
+            Notifications.OrderEditBarcodeScanned.Fire((barcode, order, this, ViewManager));
+
+        public void PressOrderEditButton(string caption, Order order) => OrderEditButtons[caption]((order, this, ViewManager));
+
+        public void PressPluginMenuButton(string caption) => PluginMenuButtons[caption]((ViewManager, null));
+
+        public void OpenShift(User user) => OpenPersonalSession(user, null, user);
+
+        public void CloseShift(User user)
+        {
+            user.IsSessionOpen = false;
+            Notifications.PersonalSessionChanged.OnNext((user, false));
         }
 
         internal Order FindOrder(Guid orderId) => Orders.SingleOrDefault(o => o.Id == orderId);
@@ -126,9 +417,47 @@ namespace Resto.Front.Api.InMemory
             lock (_sync) return FindOrder(orderId);
         }
 
-        public IReadOnlyList<IOrder> GetOrders()
+        public IReadOnlyList<IOrder> GetOrders(bool includeDeleted = false, bool includeDeliveryOrders = false)
         {
-            lock (_sync) return Orders.ToList();
+            lock (_sync)
+                return Orders.Where(o => (includeDeleted || o.Status != OrderStatus.Deleted) && (includeDeliveryOrders || !(o is DeliveryOrder))).ToList();
+        }
+
+        public IDeliveryOrder GetDeliveryOrderById(Guid orderId) =>
+            GetOrderById(orderId) as IDeliveryOrder ?? throw new EntityNotFoundException($"Delivery order {orderId} not found");
+
+        public IProduct TryGetProductById(Guid productId)
+        {
+            lock (_sync) return Products.FirstOrDefault(p => p.Id == productId);
+        }
+
+        public ITerminal GetHostTerminal() => Terminal;
+
+        public IUser GetCurrentUser() => CurrentUser;
+
+        public void OpenPersonalSession(ICredentials credentials, string comment, IUser user)
+        {
+            ((User)user).IsSessionOpen = true;
+            Notifications.PersonalSessionChanged.OnNext((user, true));
+        }
+
+        public void AddErrorMessage(string message, TimeSpan? timeout = null)
+        {
+            lock (Messages) Messages.Add(message);
+        }
+
+        public void AddNotificationMessage(string message, TimeSpan? timeout = null) => AddErrorMessage(message, timeout);
+
+        public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager viewManager, IReceiptPrinter printer)> callback)
+        {
+            lock (_sync) PluginMenuButtons[caption] = callback;
+            return Disposable.Create(() => { lock (_sync) PluginMenuButtons.Remove(caption); });
+        }
+
+        public IDisposable AddButtonToOrderEditScreen(string caption, Action<(IOrder order, IOperationService operationService, IViewManager viewManager)> callback)
+        {
+            lock (_sync) OrderEditButtons[caption] = callback;
+            return Disposable.Create(() => { lock (_sync) OrderEditButtons.Remove(caption); });
         }
 
         public IReadOnlyList<IPaymentType> GetPaymentTypes()
@@ -146,23 +475,28 @@ namespace Resto.Front.Api.InMemory
             lock (_sync) return FindOrder(order.Id)?.ExternalData.TryGetValue(key, out var value) == true ? value : null;
         }
 
-        public ICredentials GetCredentials() => Cashier;
+        public ICredentials GetCredentials() => CurrentUser;
 
         public IEditSession CreateEditSession() => new EditSession();
 
-        public void SubmitChanges(IEditSession editSession, ICredentials credentials)
+        public ISubmittedEntities SubmitChanges(IEditSession editSession, ICredentials credentials)
         {
             if (credentials == null)
                 throw new ArgumentNullException(nameof(credentials));
+            var edits = ((EditSession)editSession).Edits;
             lock (_sync)
-                foreach (var edit in ((EditSession)editSession).Edits)
-                    edit(this);
+            {
+                foreach (var (orderId, edit) in edits)
+                    edit(FindOrder(orderId) ?? throw new EntityNotFoundException($"Order {orderId} not found"));
+            }
+
+            return new SubmittedEntities { ChangedOrderIds = edits.Select(e => e.OrderId).Distinct().ToList() };
         }
 
         public void DeleteExternalPaymentItem(IPaymentItem paymentItem, IOrderStub order, ICredentials credentials)
         {
             var session = new EditSession();
-            session.Edits.Add(front => front.FindOrder(order.Id).PaymentItems.RemoveAll(p => p.Id == paymentItem.Id));
+            session.DeleteExternalPaymentItem(paymentItem, order);
             SubmitChanges(session, credentials);
         }
 

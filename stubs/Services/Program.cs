@@ -7,13 +7,13 @@ namespace Stubs.Services
     public static class Program
     {
         /// <summary>
-        /// Stubs.Services PORT [DEPARTMENT_ID:KEY:PIN ...]
+        /// Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [DEPARTMENT_ID:KEY:PIN ...]
         /// </summary>
         public static int Main(string[] args)
         {
             if (args.Length < 1 || !int.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: Stubs.Services PORT [DEPARTMENT_ID:KEY:PIN ...]");
+                Console.Error.WriteLine("usage: Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [DEPARTMENT_ID:KEY:PIN ...]");
                 return 2;
             }
 
@@ -21,6 +21,19 @@ namespace Stubs.Services
             {
                 for (var i = 1; i < args.Length; i++)
                 {
+                    if (args[i] == "--bravanex" && i + 1 < args.Length)
+                    {
+                        server.StartBravanex(args[++i]);
+                        continue;
+                    }
+
+                    if (args[i] == "--guest" && i + 1 < args.Length)
+                    {
+                        var guest = args[++i].Split(':');
+                        server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = $"g{i}", Phone = guest[0], FirstName = guest[1] });
+                        continue;
+                    }
+
                     var parts = args[i].Split(':');
                     server.PelnoLor.AddDepartment(parts[0], parts[1], parts[2], $"Department {parts[0]}");
                 }

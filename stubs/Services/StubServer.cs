@@ -1,5 +1,5 @@
 // Stand-in for the servers that the program talks to and that can't be had here: the PelnoLor loyalty API and the
-// QuickPay payment API, on 127.0.0.1 and one port. It keeps what it is sent in memory, answers from that, and prints each request.
+// QuickPay payment API, on 127.0.0.1 and one port, and the Bravanex app's end of its local pipe. It keeps what it is sent in memory, answers from that, and prints each request.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -60,6 +60,10 @@ namespace Stubs.Services
         public string BaseUrl => $"http://127.0.0.1:{Port}/";
         public PelnoLorApi PelnoLor { get; }
         public QuickPayApi QuickPay { get; }
+        public BravanexPipe Bravanex { get; private set; }
+
+        /// <summary>Opens the Bravanex app's end of the local pipe of that name.</summary>
+        public BravanexPipe StartBravanex(string pipeName) => Bravanex = new BravanexPipe(pipeName, _log);
 
         /// <summary>Every request taken so far.</summary>
         public IReadOnlyList<StubRequest> Requests
@@ -163,6 +167,7 @@ namespace Stubs.Services
 
         public void Dispose()
         {
+            Bravanex?.Dispose();
             if (_listener.IsListening)
                 _listener.Stop();
             _listener.Close();

@@ -12,16 +12,12 @@ namespace ZallaTix.Sdk.Services
 {
     /// <summary>
     /// Shows the QuickPay windows, each found as the <see cref="IViewFor{T}"/> of its view model through
-    /// <see cref="ContainerBuilderExtensions.RegisterAssemblyScreens"/>. WPF types stay inside the methods.
+    /// <see cref="ContainerBuilderExtensions.RegisterAssemblyScreens"/>, on a window thread of its own. WPF types stay
+    /// inside <see cref="ShowWindow{TViewModel}"/>: where WPF can't run, the window fails as cancelled.
     /// </summary>
     public class YPayViewService : IYPayViewService
     {
-        private readonly ILifetimeScope _scope;
-
-        public YPayViewService(ILifetimeScope scope)
-        {
-            _scope = scope;
-        }
+        private ILifetimeScope _scope;
 
         /// <summary>A container with the windows of this assembly.</summary>
         public static IContainer BuildScreens()
@@ -39,16 +35,16 @@ namespace ZallaTix.Sdk.Services
 
         private TViewModel ShowDialog<TViewModel>(string cancelMessage) where TViewModel : class
         {
-            var viewModel = _scope.Resolve<TViewModel>();
+            TViewModel viewModel = null;
             bool? confirmed = null;
             Exception failure = null;
             var thread = new Thread(() =>
             {
                 try
                 {
-                    var view = _scope.Resolve<IViewFor<TViewModel>>();
-                    view.ViewModel = viewModel;
-                    confirmed = ((Window)view).ShowDialog();
+                    _scope ??= BuildScreens();
+                    viewModel = _scope.Resolve<TViewModel>();
+                    confirmed = ShowWindow(viewModel);
                 }
                 catch (Exception exception)
                 {
@@ -64,6 +60,13 @@ namespace ZallaTix.Sdk.Services
             if (confirmed != true)
                 throw new CancellationOperationException(cancelMessage);
             return viewModel;
+        }
+
+        private bool? ShowWindow<TViewModel>(TViewModel viewModel) where TViewModel : class
+        {
+            var view = _scope.Resolve<IViewFor<TViewModel>>();
+            view.ViewModel = viewModel;
+            return ((Window)view).ShowDialog();
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Clients.PelnoLor.Params;
+using Plugin.PelnoLor.App.Extensions;
 using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;

@@ -1,0 +1,40 @@
+using Newtonsoft.Json;
+
+namespace Plugin.PelnoLor.App.Helpers.Config
+{
+    /// <summary>
+    /// The plugin's own settings: what it does, and the servers and hosts it talks to.
+    /// </summary>
+    public class PluginConfig
+    {
+        /// <summary>The country whose phone code a phone number without one gets.</summary>
+        [JsonProperty("country")]
+        public string Country { get; set; } = "RU";
+
+        [JsonProperty("enabled_bonus_write_off")]
+        public bool EnabledBonusWriteOff { get; set; }
+
+        [JsonProperty("enabled_cheque_processor")]
+        public bool EnabledChequeProcessor { get; set; }
+
+        [JsonProperty("enabled_mts_premium")]
+        public bool EnabledMtsPremium { get; set; }
+
+        [JsonProperty("enabled_mts_cashback")]
+        public bool EnabledMtsCashback { get; set; }
+
+        /// <summary>Send the orders paid with QuickPay, and their refunds, to the Atol connector.</summary>
+        [JsonProperty("fiscalize_zallatixment")]
+        public bool FiscalizeZallaTixment { get; set; }
+
+        [JsonProperty("quickpay_server")]
+        public string QuickPayServer { get; set; } = "https://pay.yandex.ru";
+
+        [JsonProperty("quickpay_authorization_token")]
+        public string QuickPayAuthorizationToken { get; set; } = "<AUTHORIZATION_TOKEN>";
+
+        /// <summary>The name of the local pipe of the Bravanex app.</summary>
+        [JsonProperty("bravanex_pipe_name")]
+        public string BravanexPipeName { get; set; } = "Bravanex";
+    }
+}

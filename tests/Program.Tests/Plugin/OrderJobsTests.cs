@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Plugin.PelnoLor.App;
+using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
+using Plugin.PelnoLor.App.Models;
+using Resto.Front.Api.InMemory;
+using Stubs.Services;
+using Xunit;
+using ZallaTix.Sdk.Events;
+using ZallaTix.Sdk.Processors;
+
+namespace Program.Tests.Plugin
+{
+    [Collection(HostCollection.Name)]
+    public class OrderJobsTests
+    {
+        private static void CheckIn(PluginStand stand, Order order, string phone, string name)
+        {
+            stand.Server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = "7", Phone = phone, FirstName = name });
+            order.SetCheckinData(new CheckinData { UserPhone = phone, FirstName = name }, stand.Front);
+        }
+
+        [Fact]
+        public void Start_RegistersPartsAndStopReleasesThem()
+        {
+            var stand = new PluginStand();
+            var notifications = stand.Front.Notifications;
+            try
+            {
+                Assert.IsType<PriroTiaPaymentProcessor>(stand.Front.RefusedPaymentSystems.Single());
+                Assert.True(stand.Logged("PriroTiaPaymentProcessor\" was not registered."));
+                Assert.True(notifications.OrderChanged.HasObservers && notifications.OrderStorned.HasObservers
+                            && notifications.DeliveryOrderChanged.HasObservers && notifications.PersonalSessionChanged.HasObservers);
+            }
+            finally
+            {
+                stand.Dispose();
+            }
+
+            Assert.False(notifications.OrderChanged.HasObservers || notifications.OrderStorned.HasObservers
+                         || notifications.DeliveryOrderChanged.HasObservers || notifications.PersonalSessionChanged.HasObservers
+                         || notifications.PaymentScreenUpdated.HasObservers);
+            Assert.False(((System.Reactive.Subjects.Subject<ZallaTix.Sdk.Models.Events.YandexQuickPayFailedPaymentEvent>)
+                RxZallaTixEvents.QuickPayFailedPaymentEvents).HasObservers);
+            Assert.True(stand.Logged("PelnoLor plugin stopped"));
+        }
+
+        [Fact]
+        public void ClosedOrder_PurchaseIsCreatedInPelnoLor()
+        {
+            using var stand = new PluginStand();
+            var order = stand.Front.AddOrder(("Soup", 150, 2), ("Tea", 40, 1));
+            CheckIn(stand, order, "79000000001", "Anna");
+
+            stand.Front.CloseOrder(order, stand.Cash);
+
+            PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));
+            var purchase = stand.Server.PelnoLor.Purchases[order.Id.ToString()];
+            Assert.Equal((340m, "79000000001", 2), (purchase.Price, purchase.UserPhone, purchase.Items.Count));
+            Assert.Equal("Cash", (string)purchase.Attributes["payment_type"]);
+            PluginStand.WaitFor(order.IsSendedToPelnoLor);
+        }
+
+        [Fact]
+        public void ClosedOrder_PelnoLorUnreachableIsLoggedAndNotMarkedSent()
+        {
+            using var stand = new PluginStand(pelnoLorReachable: false);
+            var order = stand.Front.AddOrder(("Soup", 150, 1));
+
+            stand.Front.CloseOrder(order, stand.Cash);
+
+            PluginStand.WaitFor(() => stand.Logged("attempt 1 of 25"));
+            Assert.False(order.IsSendedToPelnoLor());
+        }
+
+        [Fact]
+        public void Storno_DeletesPurchaseClearsCheckinAndQueuesQuickPayRefund()
+        {
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            var order = stand.Front.AddOrder(("Soup", 150, 2));
+            CheckIn(stand, order, "79000000001", "Anna");
+            stand.Front.CloseOrder(order, stand.QuickPay);
+            PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));
+
+            stand.Front.StornoOrder(order);
+
+            PluginStand.WaitFor(() => !stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));
+            Assert.Contains(order.Id.ToString(), File.ReadAllText(Path.Combine(stand.ConfigFolder, "FiscalizationRefundQueue.json")));
+            PluginStand.WaitFor(() => order.GetCheckinData() == null);
+        }
+
+        [Fact]
+        public void Storno_OfAnOrderWithoutCheckinOrQuickPay()
+        {
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            var order = stand.Front.AddOrder(("Soup", 150, 1));
+            stand.Front.CloseOrder(order, stand.Cash);
+            PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));
+
+            stand.Front.StornoOrder(order);
+
+            Assert.Empty(stand.Server.PelnoLor.Purchases);
+            Assert.False(File.Exists(Path.Combine(stand.ConfigFolder, "FiscalizationRefundQueue.json")));
+            Assert.True(stand.Logged("deleted from PelnoLor"));
+        }
+
+        [Fact]
+        public void FailedQuickPayPayment_TagsTheGuest()
+        {
+            using var stand = new PluginStand();
+            var order = stand.Front.AddOrder(("Soup", 150, 1));
+            CheckIn(stand, order, "79000000001", "Anna");
+            stand.Server.QuickPay.GiveToken("bst-unpaid");
+            PluginContext.PriroTiaService.AddYToken(order, "bst-unpaid", stand.Front);
+
+            Assert.ThrowsAny<Exception>(() => PluginContext.Kernel.Get<PriroTiaPaymentProcessor>().Pay(150, order,
+                new PaymentItem { Type = stand.QuickPay, Sum = 150 }, Guid.NewGuid(), null, stand.Front.Cashier, stand.Front, null, stand.Front.ViewManager, null));
+
+            PluginStand.WaitFor(() => stand.Server.PelnoLor.FindUser("79000000001").Tags.Contains("YA.PAY.ERROR.USER_DID_NOT_START_PAYMENT"));
+        }
+
+        [Fact]
+        public void Shift_OpenedAndClosedTagTheEmployee()
+        {
+            using var stand = new PluginStand();
+            stand.Server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = "9", Phone = stand.Front.Cashier.Code });
+
+            stand.Front.OpenShift(stand.Front.Cashier);
+            stand.Front.CloseShift(stand.Front.Cashier);
+
+            Assert.Equal(new[] { "Employee открыл смену", "Employee закрыл смену" }, stand.Server.PelnoLor.FindUser(stand.Front.Cashier.Code).Tags);
+        }
+
+        [Fact]
+        public void Delivery_GuestNameOnLastKitchenItemAndAttributesWhenClosed()
+        {
+            using var stand = new PluginStand();
+            stand.Server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = "7", Phone = "79000000001", FirstName = "Anna" });
+            var client = new Client { Name = "Anna" };
+            client.Phones.Add(new Phone { Value = "+79000000001" });
+
+            var delivery = stand.Front.AddDeliveryOrder(client, ("Soup", 150, 1), ("Pizza", 500, 1));
+
+            PluginStand.WaitFor(() => delivery.Items.Last().Comment?.Comment == "Anna");
+            Assert.Null(delivery.Items.First().Comment);
+            stand.Front.CloseOrder(delivery, stand.Cash);
+            PluginStand.WaitFor(() => delivery.ExternalData.TryGetValue("PelnoLorAttributes", out var json)
+                                      && (string)JObject.Parse(json)["delivery_type"] == "delivery" && JObject.Parse(json)["close_sate_time"].Type == JTokenType.Date);
+            Assert.Empty(stand.Server.PelnoLor.Purchases);
+        }
+
+        [Fact]
+        public void Delivery_ClientWithoutPhoneIsLeftAlone()
+        {
+            using var stand = new PluginStand();
+
+            var delivery = stand.Front.AddDeliveryOrder(new Client { Name = "Nobody" }, ("Soup", 150, 1));
+
+            System.Threading.Thread.Sleep(1500);
+            Assert.Null(delivery.Items.Single().Comment);
+            Assert.DoesNotContain(stand.Server.Requests, r => r.Path == "api/v2/users/info");
+        }
+
+        [Fact]
+        public void NewOrder_IsSentToBravanex()
+        {
+            using var stand = new PluginStand();
+
+            var order = stand.Front.AddOrder(("Soup", 150, 2));
+
+            PluginStand.WaitFor(() => stand.Server.Bravanex.Messages.Any(m => (string)m["order_id"] == order.Id.ToString()));
+            var message = stand.Server.Bravanex.Messages.Last();
+            Assert.Equal((300m, "Soup"), ((decimal)message["result_sum"], (string)message["items"][0]["name"]));
+        }
+
+        [Fact]
+        public void Bravanex_AbsentPipeIsLogged()
+        {
+            using var stand = new PluginStand(bravanexPipe: false);
+
+            stand.Front.AddOrder(("Soup", 150, 2));
+
+            PluginStand.WaitFor(() => stand.Logged("could not be reached"));
+        }
+    }
+}
