@@ -1,19 +1,21 @@
 // Stand-in for the servers that can't be had here (see StubServer.cs): runs them on 127.0.0.1.
 using System;
+using System.IO;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 
 namespace Stubs.Services
 {
     public static class Program
     {
         /// <summary>
-        /// Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [DEPARTMENT_ID:KEY:PIN ...]
+        /// Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [DEPARTMENT_ID:KEY:PIN ...]
         /// </summary>
         public static int Main(string[] args)
         {
             if (args.Length < 1 || !int.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [DEPARTMENT_ID:KEY:PIN ...]");
+                Console.Error.WriteLine("usage: Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [DEPARTMENT_ID:KEY:PIN ...]");
                 return 2;
             }
 
@@ -24,6 +26,13 @@ namespace Stubs.Services
                     if (args[i] == "--bravanex" && i + 1 < args.Length)
                     {
                         server.StartBravanex(args[++i]);
+                        continue;
+                    }
+
+                    if (args[i] == "--remote-config" && i + 1 < args.Length)
+                    {
+                        var remote = args[++i].Split(new[] { '=' }, 2);
+                        server.RemoteConfig.PluginConfigs[remote[0]] = JObject.Parse(File.ReadAllText(remote[1]));
                         continue;
                     }
 

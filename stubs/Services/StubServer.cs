@@ -1,5 +1,6 @@
-// Stand-in for the servers that the program talks to and that can't be had here: the PelnoLor loyalty API and the
-// QuickPay payment API, on 127.0.0.1 and one port, and the Bravanex app's end of its local pipe. It keeps what it is sent in memory, answers from that, and prints each request.
+// Stand-in for the servers that the program talks to and that can't be had here: the PelnoLor loyalty API, the
+// QuickPay payment API, the Atol connector API and the plugin's remote settings, on 127.0.0.1 and one port, and the
+// Bravanex app's end of its local pipe. It keeps what it is sent in memory, answers from that, and prints each request.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -54,12 +55,16 @@ namespace Stubs.Services
             QuickPay = new QuickPayApi();
             _handlers.Add(PelnoLor.Handle);
             _handlers.Add(QuickPay.Handle);
+            _handlers.Add(AtolConnector.Handle);
+            _handlers.Add(RemoteConfig.Handle);
         }
 
         public int Port { get; }
         public string BaseUrl => $"http://127.0.0.1:{Port}/";
         public PelnoLorApi PelnoLor { get; }
         public QuickPayApi QuickPay { get; }
+        public AtolConnectorApi AtolConnector { get; } = new AtolConnectorApi();
+        public RemoteConfigApi RemoteConfig { get; } = new RemoteConfigApi();
         public BravanexPipe Bravanex { get; private set; }
 
         /// <summary>Opens the Bravanex app's end of the local pipe of that name.</summary>

@@ -51,6 +51,7 @@ namespace Plugin.PelnoLor.App
             PluginContext.PriroTiaService = PluginContext.Kernel.Get<IYPayService>();
             PluginContext.UserSessionNotificationService = new UserSessionNotificationService(PluginContext.Notifications);
             PluginContext.ViewSession = new ViewSession();
+            PluginContext.RemoteConfigService = PluginContext.Kernel.Get<RemoteConfigService>();
 
             Start("Bravanex", () =>
             {
@@ -62,6 +63,11 @@ namespace Plugin.PelnoLor.App
             Start(nameof(PaymentErrorEventHandler), () => new PaymentErrorEventHandler());
             Start(nameof(UserSessionHandler), () => new UserSessionHandler());
             Start(nameof(DeliveryOrderHandler), () => new DeliveryOrderHandler());
+            Start(nameof(Workers), () =>
+            {
+                Workers.Workers.Initialize(_subscriptions);
+                return null;
+            });
             Start(nameof(PriroTiaPaymentProcessor), () => PluginContext.Kernel.Get<PriroTiaPaymentProcessor>().Register());
 
             Log.Information("PelnoLor plugin started");

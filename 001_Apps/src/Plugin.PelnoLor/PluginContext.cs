@@ -27,6 +27,7 @@ namespace Plugin.PelnoLor.App
         public static IYPayService PriroTiaService { get; internal set; }
         public static IBravanexClientService BravanexClientService { get; internal set; }
         public static UserSessionNotificationService UserSessionNotificationService { get; internal set; }
+        public static RemoteConfigService RemoteConfigService { get; internal set; }
         public static ViewSession ViewSession { get; internal set; }
     }
 }

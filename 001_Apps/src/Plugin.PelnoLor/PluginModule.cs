@@ -1,8 +1,10 @@
+using Clients.AtolConnector.Clients;
 using Clients.PelnoLor.Clients;
 using Clients.PelnoLor.Interfaces;
 using LazyCache;
 using Ninject.Modules;
 using Plugin.PelnoLor.App.Helpers.Config;
+using Plugin.PelnoLor.App.Services;
 using Plugin.Sdk.Interfaces;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Security;
@@ -47,6 +49,10 @@ namespace Plugin.PelnoLor.App
             Bind<IPromocodeClient>().To<PromocodeClient>().InSingletonScope();
             Bind<IDepartmentClients>().To<DepartmentClient>().InSingletonScope();
             Bind<ISenderClient>().To<SenderClient>().InSingletonScope();
+
+            Bind<IAtolConnectorClient>().ToMethod(_ => new AtolConnectorClient(() => PluginContext.Config.AtolConnectorServer, Log.Logger))
+                .InSingletonScope();
+            Bind<RemoteConfigService>().ToSelf().InSingletonScope();
 
             Bind<PriroTiaConfiguration>().ToMethod(_ => new PriroTiaConfiguration
             {

@@ -16,10 +16,12 @@ namespace Program.Tests.Plugin
     /// </summary>
     public sealed class PluginStand : IDisposable
     {
-        public PluginStand(Action<JObject> pluginSettings = null, bool pelnoLorReachable = true, bool bravanexPipe = true)
+        public PluginStand(Action<JObject> pluginSettings = null, bool pelnoLorReachable = true, bool bravanexPipe = true,
+            Action<StubServer> serverSetUp = null)
         {
             Server = new StubServer(PelnoLorStand.FreePort());
             Server.PelnoLor.AddDepartment("1", "key", "1234", "Main street");
+            serverSetUp?.Invoke(Server);
             Server.Start();
             PipeName = "bravanex-" + Guid.NewGuid().ToString("N");
             if (bravanexPipe)
@@ -31,7 +33,10 @@ namespace Program.Tests.Plugin
             {
                 ["quickpay_server"] = Server.BaseUrl,
                 ["quickpay_authorization_token"] = "merchant",
-                ["bravanex_pipe_name"] = PipeName
+                ["bravanex_pipe_name"] = PipeName,
+                ["atol_connector_server"] = Server.BaseUrl,
+                ["remote_config_server"] = Server.BaseUrl,
+                ["internet_check_hosts"] = new JArray("127.0.0.1")
             };
             pluginSettings?.Invoke(settings);
             File.WriteAllText(Path.Combine(ConfigFolder, "PluginConfig.json"), settings.ToString());
@@ -50,6 +55,11 @@ namespace Program.Tests.Plugin
             Front.AddPaymentType("PelnoLor discount", "PelnoLorDiscount");
             Front.AddPaymentType("PelnoLor points", "PelnoLor");
             Plugin = new PelnoLorPlugin();
+        }
+
+        /// <summary>Settings that the stand-in had before the plugin started.</summary>
+        public PluginStand(Action<StubServer> serverSetUp) : this(serverSetUp: serverSetUp, pluginSettings: null)
+        {
         }
 
         public StubServer Server { get; }

@@ -41,7 +41,7 @@ namespace Plugin.PelnoLor.App.Workers
 
         internal bool IsInternetAvailable()
         {
-            return new[] { "www.google.com", "www.loyalty-host.example" }
+            return PluginContext.Config.InternetCheckHosts
                 .Select(IsHostAvailable)
                 .Any(item => item == true);
         }

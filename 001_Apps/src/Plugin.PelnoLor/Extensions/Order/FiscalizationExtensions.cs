@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Clients.AtolConnector.Models;
 using Newtonsoft.Json;
 using Ninject;
 using Plugin.PelnoLor.App.Helpers.Config;
@@ -59,6 +60,32 @@ namespace Plugin.PelnoLor.App.Extensions.Order
                 if (_queue != null && _queue.Remove(orderId))
                     Save();
             }
+        }
+
+        /// <summary>
+        /// The dishes of the order as they are fiscalized, the PelnoLor discount spread over them by their sums;
+        /// null where the order has nothing to fiscalize.
+        /// </summary>
+        public static List<FiscalizationItem> GetFiscalizationItems(this IOrder order)
+        {
+            var items = order.Items.OfType<IOrderCookingItem>().Where(item => item.ResultSum > 0)
+                .Select(item => new FiscalizationItem { Name = item.Product?.Name, Sum = item.ResultSum, VatPercent = item.Product?.VatPercent })
+                .ToList();
+            if (items.Count == 0)
+                return null;
+
+            var discountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType()?.Id;
+            var discount = order.Payments.Where(payment => payment.Type.Id == discountTypeId).Sum(payment => payment.Sum);
+            var total = items.Sum(item => item.Sum);
+            var rest = discount;
+            foreach (var item in items.Take(items.Count - 1))
+            {
+                item.Discount = Math.Round(discount * item.Sum / total, 2, MidpointRounding.AwayFromZero);
+                rest -= item.Discount;
+            }
+
+            items.Last().Discount = rest;
+            return items;
         }
 
         private static void Save()

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace Plugin.PelnoLor.App.Helpers.Config
@@ -32,6 +33,18 @@ namespace Plugin.PelnoLor.App.Helpers.Config
 
         [JsonProperty("quickpay_authorization_token")]
         public string QuickPayAuthorizationToken { get; set; } = "<AUTHORIZATION_TOKEN>";
+
+        /// <summary>The Atol connector that fiscalizes the QuickPay payments.</summary>
+        [JsonProperty("atol_connector_server")]
+        public string AtolConnectorServer { get; set; }
+
+        /// <summary>Where the plugin fetches its remote settings.</summary>
+        [JsonProperty("remote_config_server")]
+        public string RemoteConfigServer { get; set; }
+
+        /// <summary>The hosts pinged to check the internet connection; any that answers will do.</summary>
+        [JsonProperty("internet_check_hosts", ObjectCreationHandling = ObjectCreationHandling.Replace)]
+        public List<string> InternetCheckHosts { get; set; } = new List<string> { "www.google.com", "www.loyalty-host.example" };
 
         /// <summary>The name of the local pipe of the Bravanex app.</summary>
         [JsonProperty("bravanex_pipe_name")]

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Clients.AtolConnector.Clients;
+using Newtonsoft.Json.Linq;
+using Ninject;
+using Plugin.PelnoLor.App;
+using Plugin.PelnoLor.App.Helpers.Config;
+using Plugin.PelnoLor.App.Workers;
+using Resto.Front.Api.InMemory;
+using Xunit;
+
+namespace Program.Tests.Plugin
+{
+    [Collection(HostCollection.Name)]
+    public class WorkerTests
+    {
+        private static FiscalizationWorker Fiscalization() =>
+            new FiscalizationWorker(PluginContext.Operations, PluginContext.Kernel.Get<IAtolConnectorClient>());
+
+        private static Order ClosedOrder(PluginStand stand, PaymentType paymentType)
+        {
+            var order = stand.Front.AddOrder(("Soup", 150, 2), ("Tea", 40, 1));
+            stand.Front.CloseOrder(order, paymentType);
+            return order;
+        }
+
+        [Fact]
+        public void Fiscalization_QuickPayOrdersAreFiscalizedOnce()
+        {
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            var paid = ClosedOrder(stand, stand.QuickPay);
+            var cash = ClosedOrder(stand, stand.Cash);
+            var known = ClosedOrder(stand, stand.QuickPay);
+            stand.Server.AtolConnector.Fiscalizations[$"ORDER-{known.Id}"] = new JObject();
+
+            using var worker = Fiscalization();
+            PluginStand.WaitFor(() => paid.ExternalData.ContainsKey("Fiscalized?") && known.ExternalData.ContainsKey("Fiscalized?"));
+            worker.Elapsed();
+
+            var receipt = stand.Server.AtolConnector.Fiscalizations[$"ORDER-{paid.Id}"];
+            Assert.Equal((340m, paid.Number.ToString(), "1"), ((decimal)receipt["amount"], (string)receipt["order"]["number"], (string)receipt["store_department_id"]));
+            Assert.Equal((20, 340m, 56.67m), ((int)receipt["vat_groups"][0]["vat_percent"], (decimal)receipt["vat_groups"][0]["amount"], (decimal)receipt["vat_groups"][0]["vat_sum"]));
+            Assert.False(stand.Server.AtolConnector.Fiscalizations.ContainsKey($"ORDER-{cash.Id}"));
+            Assert.Equal(2, stand.Server.Requests.Count(r => r.Path == "api/v1/fiscalization/advance"));
+            Assert.Equal("true", known.ExternalData["Fiscalized?"]);
+        }
+
+        [Fact]
+        public void Fiscalization_StornoRefundLeavesTheQueueOnlyWhenAccepted()
+        {
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            var order = ClosedOrder(stand, stand.QuickPay);
+            stand.Front.StornoOrder(order);
+            using var worker = Fiscalization();
+
+            PluginStand.WaitFor(() => stand.Server.Requests.Any(r => r.Path.EndsWith("advance/refund")));
+            Assert.Contains(order.Id.ToString(), File.ReadAllText(Path.Combine(stand.ConfigFolder, "FiscalizationRefundQueue.json")));
+
+            stand.Server.AtolConnector.Fiscalizations[$"ORDER-{order.Id}"] = new JObject();
+            worker.Elapsed();
+            Assert.Contains($"ORDER-{order.Id}", stand.Server.AtolConnector.Refunds);
+            Assert.Equal("[]", File.ReadAllText(Path.Combine(stand.ConfigFolder, "FiscalizationRefundQueue.json")));
+        }
+
+        [Fact]
+        public void DepartmentAttributes_MissingOnesAreCreated()
+        {
+            using var stand = new PluginStand(server => server.PelnoLor.PurchaseAttributes["payment_type"] = 500);
+
+            PluginStand.WaitFor(() => CheckDepartmentAttributeWorker.PurchaseAttributeNames.All(stand.Server.PelnoLor.PurchaseAttributes.ContainsKey));
+
+            Assert.Equal(500, stand.Server.PelnoLor.PurchaseAttributes["payment_type"]);
+            Assert.Contains("Ready_to_YA.PAY", stand.Server.PelnoLor.PurchaseAttributes.Keys);
+            Assert.DoesNotContain("cashier_id", stand.Server.PelnoLor.PurchaseAttributes.Keys);
+            Assert.Single(stand.Server.Requests, r => r.Path.EndsWith("purchase-attributes/add") && r.Query["alias"] == "delivery_type");
+        }
+
+        [Fact]
+        public void RemoteConfig_SavedSettingsAreWhatTheLoaderReads()
+        {
+            using var stand = new PluginStand(server => server.RemoteConfig.PluginConfigs["1"] = new JObject { ["enabled_mts_premium"] = true });
+
+            PluginStand.WaitFor(() => PluginContext.Kernel.Get<PluginConfigLoader>().Load().EnabledMtsPremium);
+
+            Assert.Equal(stand.Server.BaseUrl, PluginContext.Kernel.Get<PluginConfigLoader>().Load().QuickPayServer);
+            Assert.True(PluginContext.Config.EnabledMtsPremium);
+        }
+
+        [Fact]
+        public void InternetCheck_LostPingsAreLoggedWhenTheHostAnswersAgain()
+        {
+            using var stand = new PluginStand();
+            PluginContext.Config.InternetCheckHosts = new List<string>();
+
+            using var worker = new InternetConnectionCheckWorker();
+            System.Threading.Thread.Sleep(1000);
+            Assert.False(stand.Logged("The Internet was not available"));
+
+            PluginContext.Config.InternetCheckHosts = new List<string> { "127.0.0.1" };
+            worker.Elapsed();
+            Assert.True(stand.Logged("The Internet was not available at the time of the check"));
+        }
+    }
+}
