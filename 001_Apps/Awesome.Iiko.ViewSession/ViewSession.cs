@@ -62,7 +62,7 @@ namespace Awesome.Iiko.ViewSession
             try
             {
                 Replace(generator);
-                Dispatcher.Run();
+                RunWindowThread();
             }
             catch (Exception ex)
             {
@@ -83,6 +83,8 @@ namespace Awesome.Iiko.ViewSession
             Show(view);
             previous?.Close();
         }
+
+        private static void RunWindowThread() => Dispatcher.Run();
 
         private void Show(IView view)
         {

@@ -30,6 +30,9 @@ namespace Resto.Front.Api
         void AddNotificationMessage(string message, TimeSpan? timeout = null);
         IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager viewManager, IReceiptPrinter printer)> callback);
         IDisposable AddButtonToOrderEditScreen(string caption, Action<(IOrder order, IOperationService operationService, IViewManager viewManager)> callback);
+
+        /// <summary>Edits the order open on the order edit screen; NotSupportedException where none is open.</summary>
+        void TryEditCurrentOrder(Action<(IOrder order, IOperationService operation, IViewManager viewManager)> edit);
         IReadOnlyList<IPaymentType> GetPaymentTypes();
         IPaymentType GetPaymentTypeById(Guid paymentTypeId);
         string GetPaymentSystemKey(IPaymentType paymentType);
@@ -297,6 +300,7 @@ namespace Resto.Front.Api.Data.Organization
         string Name { get; }
         decimal Price { get; }
         decimal VatPercent { get; }
+        bool IsActive { get; }
     }
 }
 
@@ -397,6 +401,11 @@ namespace Resto.Front.Api.UI
 
         /// <summary>Asks for a user who has the permission; null when none was given.</summary>
         IUser ShowCheckPermissionPopup(string permissionCode);
+
+        bool ShowYesNoPopup(string title, string message);
+
+        /// <summary>The on-screen keyboard; null when the cashier cancels it.</summary>
+        string ShowKeyboard(string title, string initialText, int maxTextLength);
     }
 }
 

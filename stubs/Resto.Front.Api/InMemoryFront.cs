@@ -31,6 +31,7 @@ namespace Resto.Front.Api.InMemory
         public string Name { get; set; }
         public decimal Price { get; set; }
         public decimal VatPercent { get; set; }
+        public bool IsActive { get; set; } = true;
     }
 
     public class ItemComment : IOrderItemComment
@@ -201,6 +202,24 @@ namespace Resto.Front.Api.InMemory
         {
             Shown.Add($"permission {permissionCode}");
             return PermissionUser;
+        }
+
+        /// <summary>How yes/no popups are answered.</summary>
+        public bool YesNoAnswer { get; set; }
+
+        public bool ShowYesNoPopup(string title, string message)
+        {
+            Shown.Add($"{title}: {message}");
+            return YesNoAnswer;
+        }
+
+        /// <summary>What the cashier types on the keyboard; null cancels it.</summary>
+        public string KeyboardAnswer { get; set; }
+
+        public string ShowKeyboard(string title, string initialText, int maxTextLength)
+        {
+            Shown.Add(title);
+            return KeyboardAnswer;
         }
     }
 
@@ -384,10 +403,24 @@ namespace Resto.Front.Api.InMemory
             Notifications.OrderStorned.OnNext((order, order.Id, CurrentUser));
         }
 
-        public void OpenOrderEditScreen(Order order) => Notifications.ScreenChanged.OnNext(new Screen { Order = order });
+        /// <summary>The order open on the order edit screen.</summary>
+        public Order CurrentOrder { get; private set; }
+
+        public void OpenOrderEditScreen(Order order)
+        {
+            CurrentOrder = order;
+            Notifications.ScreenChanged.OnNext(new Screen { Order = order });
+        }
+
+        public void TryEditCurrentOrder(Action<(IOrder order, IOperationService operation, IViewManager viewManager)> edit)
+        {
+            var order = CurrentOrder ?? throw new NotSupportedException("No order is open on the order edit screen");
+            edit((order, this, ViewManager));
+        }
 
         public void GoToPaymentScreen(Order order)
         {
+            CurrentOrder = null;
             Notifications.NavigatingToPaymentScreen.OnNext((order, null, this, ViewManager, new OperationContext()));
             Notifications.PaymentScreenUpdated.OnNext((new Screen { Order = order }, ViewManager));
         }

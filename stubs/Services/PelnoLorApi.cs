@@ -36,6 +36,7 @@ namespace Stubs.Services
         {
             public string Number, OwnerPhone;
             public bool CanBeApplied = true;
+            public decimal DiscountPercent;
         }
 
         public class TagCategory
@@ -57,6 +58,9 @@ namespace Stubs.Services
         public List<Promocode> Promocodes { get; } = new List<Promocode>();
         public List<TagCategory> TagCategories { get; } = new List<TagCategory>();
         public Dictionary<string, string> SmsCodes { get; } = new Dictionary<string, string>();
+
+        /// <summary>The MTS Premium clients whose subscription is active.</summary>
+        public HashSet<string> PremiumClients { get; } = new HashSet<string>();
 
         public PelnoLorApi()
         {
@@ -313,8 +317,8 @@ namespace Stubs.Services
             return Ok(new JObject { ["id"] = tag.Key, ["name"] = tag.Value, ["category_id"] = category.Id });
         }
 
-        /// <summary>The cart of the items sent: each position's price times its quantity.</summary>
-        private static JObject Cart(JArray items)
+        /// <summary>The cart of the items sent: each position's price times its quantity, less the promocode's discount.</summary>
+        private static JObject Cart(JArray items, decimal discountPercent = 0)
         {
             var positions = new JArray(items.Select((item, index) => new JObject
             {
@@ -323,7 +327,7 @@ namespace Stubs.Services
                 ["quantity"] = item["quantity"],
                 ["price"] = item["price"],
                 ["total_price"] = (decimal)item["price"] * (decimal)item["quantity"],
-                ["discount"] = 0
+                ["discount"] = Math.Round((decimal)item["price"] * (decimal)item["quantity"] * discountPercent / 100, 2)
             }));
             return new JObject
             {
@@ -335,12 +339,17 @@ namespace Stubs.Services
 
         private static JArray Items(StubRequest request) => JArray.Parse(string.IsNullOrEmpty(request["items"]) ? "[]" : request["items"]);
 
-        private StubResponse Calc(StubRequest request, Department department) => Ok(new JObject
+        private StubResponse Calc(StubRequest request, Department department)
         {
-            ["cart"] = Cart(Items(request)),
-            ["marketing_actions_applied"] = new JArray(),
-            ["possible_marketing_actions"] = new JArray()
-        });
+            var promocode = Promocodes.FirstOrDefault(p => p.Number == request["promocodes"] && p.CanBeApplied);
+            var premium = request["premium_client_id"] != null && PremiumClients.Contains(request["premium_client_id"]);
+            return Ok(new JObject
+            {
+                ["cart"] = Cart(Items(request), promocode?.DiscountPercent ?? 0),
+                ["marketing_actions_applied"] = premium ? new JArray(new JObject { ["name"] = "MTS Premium" }) : new JArray(),
+                ["possible_marketing_actions"] = new JArray()
+            });
+        }
 
         private StubResponse CreatePurchase(StubRequest request, Department department)
         {

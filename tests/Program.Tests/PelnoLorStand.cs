@@ -28,7 +28,7 @@ namespace Program.Tests
             Server.Start();
             Settings = new Config { Server = Server.BaseUrl };
             var processing = new RequestItemProcessingService(Log.Logger);
-            var cache = new CachingService();
+            var cache = new CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions())));
             Login = new LoginClient(() => Settings, Log.Logger, processing, cache);
             Users = new UserClient(Login, Log.Logger, processing, cache);
             Purchases = new PurchaseClient(Login, Log.Logger, processing, cache);

@@ -1,14 +1,23 @@
-using System.Windows.Threading;
+using System;
 
 namespace Awesome.Iiko.ViewSession.Models
 {
     /// <summary>
-    /// A window of the view session. The plugin's windows get it from <c>Window</c>; the type itself needs no WPF.
+    /// A window of the view session, as the plugin's code sees it: no WPF type in its members, so that code that
+    /// handles windows runs where WPF can't.
     /// </summary>
     public interface IView
     {
-        Dispatcher Dispatcher { get; }
+        IViewDispatcher Dispatcher { get; }
 
         void Close();
+    }
+
+    /// <summary>The thread of a window.</summary>
+    public interface IViewDispatcher
+    {
+        bool CheckAccess();
+
+        void Invoke(Action action);
     }
 }

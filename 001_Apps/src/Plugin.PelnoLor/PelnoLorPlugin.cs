@@ -43,7 +43,7 @@ namespace Plugin.PelnoLor.App
             PluginContext.Notifications = Resto.Front.Api.PluginContext.Notifications;
             PluginContext.IikoLogger = Resto.Front.Api.PluginContext.Log;
             PluginContext.Credentials = PluginContext.Operations.GetCredentials();
-            PluginContext.AppCache = new CachingService();
+            PluginContext.AppCache = new CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions())));
             PluginContext.Config = new PluginConfigLoader(configFolder).Load();
             PluginContext.Kernel = new StandardKernel(new NinjectHttpClientModule(), new PluginModule(configFolder));
             _subscriptions.Push(PluginContext.Kernel);
@@ -63,6 +63,8 @@ namespace Plugin.PelnoLor.App
             Start(nameof(PaymentErrorEventHandler), () => new PaymentErrorEventHandler());
             Start(nameof(UserSessionHandler), () => new UserSessionHandler());
             Start(nameof(DeliveryOrderHandler), () => new DeliveryOrderHandler());
+            Start(nameof(NavigatingScreenEventsHandler), () => new NavigatingScreenEventsHandler());
+            Start(nameof(IikoBarcodeScannedHandler), () => new IikoBarcodeScannedHandler());
             Start(nameof(Workers), () =>
             {
                 Workers.Workers.Initialize(_subscriptions);

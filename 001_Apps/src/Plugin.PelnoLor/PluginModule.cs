@@ -3,6 +3,8 @@ using Clients.PelnoLor.Clients;
 using Clients.PelnoLor.Interfaces;
 using LazyCache;
 using Ninject.Modules;
+using Oem.Core.Interfaces;
+using Oem.Core.Services;
 using Plugin.PelnoLor.App.Helpers.Config;
 using Plugin.PelnoLor.App.Services;
 using Plugin.Sdk.Interfaces;
@@ -53,6 +55,7 @@ namespace Plugin.PelnoLor.App
             Bind<IAtolConnectorClient>().ToMethod(_ => new AtolConnectorClient(() => PluginContext.Config.AtolConnectorServer, Log.Logger))
                 .InSingletonScope();
             Bind<RemoteConfigService>().ToSelf().InSingletonScope();
+            Bind<ILoyaltyService>().To<LoyaltyService>().InSingletonScope();
 
             Bind<PriroTiaConfiguration>().ToMethod(_ => new PriroTiaConfiguration
             {

@@ -17,7 +17,7 @@ namespace Program.Tests.Plugin
     public sealed class PluginStand : IDisposable
     {
         public PluginStand(Action<JObject> pluginSettings = null, bool pelnoLorReachable = true, bool bravanexPipe = true,
-            Action<StubServer> serverSetUp = null)
+            Action<StubServer> serverSetUp = null, Action<PluginStand> frontSetUp = null)
         {
             Server = new StubServer(PelnoLorStand.FreePort());
             Server.PelnoLor.AddDepartment("1", "key", "1234", "Main street");
@@ -54,6 +54,7 @@ namespace Program.Tests.Plugin
             QuickPay = Front.AddPaymentType("ZallaTix", "YandexQuickPay");
             Front.AddPaymentType("PelnoLor discount", "PelnoLorDiscount");
             Front.AddPaymentType("PelnoLor points", "PelnoLor");
+            frontSetUp?.Invoke(this);
             Plugin = new PelnoLorPlugin();
         }
 

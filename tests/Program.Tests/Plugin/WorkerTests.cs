@@ -29,15 +29,18 @@ namespace Program.Tests.Plugin
         [Fact]
         public void Fiscalization_QuickPayOrdersAreFiscalizedOnce()
         {
-            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
-            var paid = ClosedOrder(stand, stand.QuickPay);
-            var cash = ClosedOrder(stand, stand.Cash);
-            var known = ClosedOrder(stand, stand.QuickPay);
-            stand.Server.AtolConnector.Fiscalizations[$"ORDER-{known.Id}"] = new JObject();
+            Order paid = null, cash = null, known = null;
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true, frontSetUp: before =>
+            {
+                paid = ClosedOrder(before, before.QuickPay);
+                cash = ClosedOrder(before, before.Cash);
+                known = ClosedOrder(before, before.QuickPay);
+                before.Server.AtolConnector.Fiscalizations[$"ORDER-{known.Id}"] = new JObject();
+            });
 
-            using var worker = Fiscalization();
             PluginStand.WaitFor(() => paid.ExternalData.ContainsKey("Fiscalized?") && known.ExternalData.ContainsKey("Fiscalized?"));
-            worker.Elapsed();
+            using (var worker = Fiscalization())
+                worker.Elapsed();
 
             var receipt = stand.Server.AtolConnector.Fiscalizations[$"ORDER-{paid.Id}"];
             Assert.Equal((340m, paid.Number.ToString(), "1"), ((decimal)receipt["amount"], (string)receipt["order"]["number"], (string)receipt["store_department_id"]));

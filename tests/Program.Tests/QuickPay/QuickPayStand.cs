@@ -49,7 +49,7 @@ namespace Program.Tests.QuickPay
             Kernel = new StandardKernel(new NinjectHttpClientModule());
             Client = new YPayClient(new PriroTiaConfiguration { Server = Server.BaseUrl, AuthorizationToken = "merchant" },
                 Kernel.Get<IGenericHttpClient.Factory>(), Log.Logger);
-            Service = new PriroTiaService(Log.Logger, new ExternalDataService(Front, Front.Cashier), Front, new CachingService(), View, Front.Cashier);
+            Service = new PriroTiaService(Log.Logger, new ExternalDataService(Front, Front.Cashier), Front, new CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions()))), View, Front.Cashier);
             Processor = new PriroTiaPaymentProcessor(Log.Logger, Client, View, new TransformerProcessor(), Service, Service);
             _subscription = RxZallaTixEvents.QuickPayFailedPaymentEvents.Subscribe(FailedPayments.Add);
         }

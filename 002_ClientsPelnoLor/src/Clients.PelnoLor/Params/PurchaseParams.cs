@@ -17,6 +17,7 @@ namespace Clients.PelnoLor.Params
     {
         [EnumMember(Value = "items")] Items,
         [EnumMember(Value = "promocodes")] Promocodes,
+        [EnumMember(Value = "premium_client_id")] Premium,
         [EnumMember(Value = "attributes")] Attributes,
         [EnumMember(Value = "store_department_id")] StoreDepartmentId
     }

@@ -117,6 +117,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
                 return;
 
             var attributes = order.GetOrderAttributes();
+            attributes.Source = order.GetExternalData<PurchaseAttributes>(AttributesKey)?.Source;
             order.SetPelnoLorAttributes(attributes);
             var discountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType()?.Id;
             var phone = order.GetCheckinData()?.UserPhone;

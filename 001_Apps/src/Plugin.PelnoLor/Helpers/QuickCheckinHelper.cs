@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using Clients.PelnoLor.Enums;
+using Clients.PelnoLor.Params;
+using Newtonsoft.Json.Linq;
+using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
+using Plugin.PelnoLor.App.Models;
+using Plugin.PelnoLor.App.Wpf.Views;
+using Resto.Front.Api;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
+using Serilog;
+
+namespace Plugin.PelnoLor.App.Helpers
+{
+    /// <summary>
+    /// Quick check-in: the code that the guest's PelnoLor app shows, "s_p:" (or "s-p:", or "ы_зЖ" typed in the Russian
+    /// layout) followed by the guest: a JSON object with "phone" or "identificator", or the identificator alone.
+    /// </summary>
+    public static class QuickCheckinHelper
+    {
+        private static readonly string[] Prefixes = { "s_p:", "s-p:", "ы_зЖ" };
+
+        /// <summary>Who the quick check-in code names.</summary>
+        public static KeyValuePair<UserIdParam, object> GetUserId(string code)
+        {
+            var value = code.Replace("\n", string.Empty).Trim();
+            foreach (var prefix in Prefixes)
+                if (value.StartsWith(prefix))
+                    value = value.Substring(prefix.Length).Trim();
+
+            if (value.StartsWith("{"))
+            {
+                var json = JObject.Parse(value);
+                var phone = (string)json["phone"];
+                if (!string.IsNullOrWhiteSpace(phone))
+                    return new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, phone.Replace("+", string.Empty));
+                value = (string)json["identificator"];
+            }
+
+            return new KeyValuePair<UserIdParam, object>(UserIdParam.Barcode, value);
+        }
+
+        /// <summary>Checks the guest of the code in to the order and shows the guest's information.</summary>
+        public static bool ScanAndNavigate(string code, IOrder order, IOperationService operationService, IViewManager viewManager)
+        {
+            try
+            {
+                var userData = PluginContext.UserClient.GetUserInfo(GetUserId(code), 0).Data;
+                if (userData == null || userData.Status != PelnoLorStatus.Ok)
+                {
+                    operationService.AddErrorMessage("Гость не найден по коду быстрого чекина");
+                    return false;
+                }
+
+                order.SetCheckInByHand(false, operationService).SetCheckinData(CheckinData.Parse(userData), operationService, code);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "Quick check-in failed: {ErrorMessage}", ex.Message);
+                return false;
+            }
+
+            PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(order.Id, viewManager, _ => { }, operationService));
+            return true;
+        }
+    }
+}
