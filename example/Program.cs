@@ -133,17 +133,21 @@ namespace Example
                 parts.Length > 2 ? decimal.Parse(parts[2], CultureInfo.InvariantCulture) : 1);
         }
 
-        private static readonly HashSet<string> Printed = new HashSet<string>();
+        private static readonly Dictionary<Guid, HashSet<string>> Printed = new Dictionary<Guid, HashSet<string>>();
 
-        /// <summary>Prints the order: its items, payments and the plugin's data on it, each line once until it changes.</summary>
+        /// <summary>Prints what changed in the order since it was last printed: its items, payments and the plugin's data.</summary>
         private static void Print(Order order)
         {
             Console.WriteLine($"  order #{order.Number} {order.Status}, {order.ResultSum:0.##}");
             var lines = order.Items.Select(item => $"{item.Name} {item.Amount:0.##} x {item.Price:0.##}{(item.Comment == null ? "" : $" // {item.Comment.Comment}")}")
                 .Concat(order.PaymentItems.Select(payment => $"paid {payment.Sum:0.##} by {payment.Type.Name} ({payment.Status})"))
-                .Concat(order.ExternalData.Select(data => $"{data.Key} = {data.Value}"));
-            foreach (var line in lines.Where(line => Printed.Add($"{order.Id} {line}")))
+                .Concat(order.ExternalData.Select(data => $"{data.Key} = {data.Value}")).ToList();
+            var last = Printed.TryGetValue(order.Id, out var printed) ? printed : new HashSet<string>();
+            foreach (var line in lines.Where(line => !last.Contains(line)))
                 Console.WriteLine($"    {line}");
+            foreach (var line in last.Where(line => !lines.Contains(line)))
+                Console.WriteLine($"    (gone) {line}");
+            Printed[order.Id] = new HashSet<string>(lines);
         }
 
         private static int PrintLog(InMemoryFront front, int printed)
