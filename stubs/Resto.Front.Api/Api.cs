@@ -44,10 +44,6 @@ namespace Resto.Front.Api
         IDisposable RegisterPaymentSystem(IPaymentProcessor paymentProcessor, bool canProcessPaymentsSilently, FiscalPaymentTypeGroup fiscalPaymentTypeGroup);
     }
 
-    public interface IReceiptPrinter
-    {
-    }
-
     /// <summary>The log of iikoFront.</summary>
     public interface ILog
     {
@@ -393,6 +389,10 @@ namespace Resto.Front.Api.Editors.Stubs
 
 namespace Resto.Front.Api.UI
 {
+    public interface IReceiptPrinter
+    {
+    }
+
     public interface IViewManager
     {
         void ShowOkPopup(string title, string message);

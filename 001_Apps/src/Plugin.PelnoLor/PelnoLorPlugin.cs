@@ -65,6 +65,8 @@ namespace Plugin.PelnoLor.App
             Start(nameof(DeliveryOrderHandler), () => new DeliveryOrderHandler());
             Start(nameof(NavigatingScreenEventsHandler), () => new NavigatingScreenEventsHandler());
             Start(nameof(IikoBarcodeScannedHandler), () => new IikoBarcodeScannedHandler());
+            Start(nameof(PluginButtonsEventsHandler), () => new PluginButtonsEventsHandler());
+            Start(nameof(UsingUIEventHandler), () => new UsingUIEventHandler());
             Start(nameof(Workers), () =>
             {
                 Workers.Workers.Initialize(_subscriptions);

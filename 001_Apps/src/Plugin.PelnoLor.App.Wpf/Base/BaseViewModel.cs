@@ -9,6 +9,7 @@ namespace Plugin.PelnoLor.App.Wpf.Base
     public abstract class BaseViewModel : INotifyPropertyChanged
     {
         private BaseModel _model;
+        private object _window;
         private string _cultureKey = "ru-RU";
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -16,7 +17,7 @@ namespace Plugin.PelnoLor.App.Wpf.Base
         public BaseModel Model
         {
             get => _model;
-            protected set
+            protected internal set
             {
                 _model = value;
                 if (value != null)
@@ -24,7 +25,18 @@ namespace Plugin.PelnoLor.App.Wpf.Base
             }
         }
 
-        public Window Window { get; set; }
+        /// <summary>The window; kept untyped so that a model and its view model can be made where WPF can't run.</summary>
+        public Window Window
+        {
+            get => (Window)_window;
+            set => _window = value;
+        }
+
+        public void CloseWindow()
+        {
+            var window = Window;
+            window?.Dispatcher.Invoke(window.Close);
+        }
 
         /// <summary>The culture of the window's guest, which picks the mask of the phone.</summary>
         public string CultureKey

@@ -24,6 +24,16 @@ namespace Plugin.PelnoLor.App.Helpers.Config
         [JsonProperty("enabled_mts_cashback")]
         public bool EnabledMtsCashback { get; set; }
 
+        [JsonProperty("mts_premium_authorization_token")]
+        public string MtsPremiumAuthorizationToken { get; set; }
+
+        [JsonProperty("mts_premium_location_id")]
+        public string MtsPremiumLocationId { get; set; }
+
+        /// <summary>The address of the point of sale, sent to PelnoLor with each purchase.</summary>
+        [JsonProperty("point_of_sale_address")]
+        public string PointOfSaleAddress { get; set; }
+
         /// <summary>Send the orders paid with QuickPay, and their refunds, to the Atol connector.</summary>
         [JsonProperty("fiscalize_zallatixment")]
         public bool FiscalizeZallaTixment { get; set; }

@@ -68,6 +68,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
                 CashierName = cashier?.Name,
                 WaiterId = order.Waiter?.Id,
                 CheckInByHand = order.GetExternalData<bool>(CheckInByHandKey, operationService),
+                IikoRestaurantAddress = PluginContext.Config?.PointOfSaleAddress,
                 IikoTerminalId = terminal.Id,
                 IikoTerminalName = terminal.Name,
                 ReadyToYA = string.IsNullOrWhiteSpace(readyToYandexPay) ? null : readyToYandexPay
