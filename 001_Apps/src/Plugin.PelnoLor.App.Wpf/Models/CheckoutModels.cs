@@ -39,14 +39,6 @@ namespace Plugin.PelnoLor.App.Wpf.Models
 
         protected void ShowGuestInfo() =>
             PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(OrderId, ViewManager, OnError, OperationService));
-
-        /// <summary>Checks the PelnoLor guest in to the order and shows the guest's information.</summary>
-        protected void CheckIn(UserData userData)
-        {
-            OperationService.GetOrderById(OrderId).SetCheckInByHand(true, OperationService)
-                .SetCheckinData(CheckinData.Parse(userData), OperationService);
-            ShowGuestInfo();
-        }
     }
 
     /// <summary>The guest checked in to the order, the promocode and their actions.</summary>
@@ -141,14 +133,12 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         }
     }
 
-    /// <summary>A new guest registered by phone, confirmed with the SMS code that PelnoLor sends.</summary>
-    internal sealed class GuestRegistrationModel : OrderWindowModel
+    /// <summary>A new guest registered in PelnoLor with the phone entered, and checked in to the order.</summary>
+    internal abstract class NewGuestModel : OrderWindowModel
     {
         private string _phone;
-        private string _code;
-        private string _sentCode;
 
-        public GuestRegistrationModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
+        protected NewGuestModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
             : base(orderId, viewManager, onError, operationService)
         {
         }
@@ -161,6 +151,33 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                 _phone = value?.Replace("+", string.Empty).Trim();
                 OnPropertyChanged(nameof(Phone));
             }
+        }
+
+        /// <summary>The guest created with these ids and checked in to the order; null where PelnoLor refused.</summary>
+        protected UserData CreateGuest(Dictionary<UserIdParam, object> userIds)
+        {
+            var created = PluginContext.UserClient.CreateUser(userIds).Data;
+            if (created == null || created.Status != PelnoLorStatus.Ok)
+            {
+                OperationService.AddErrorMessage(created?.Message ?? $"Не удалось зарегистрировать гостя {Phone}");
+                return null;
+            }
+
+            OperationService.GetOrderById(OrderId).SetCheckInByHand(true, OperationService)
+                .SetCheckinData(CheckinData.Parse(created), OperationService);
+            return created;
+        }
+    }
+
+    /// <summary>A new guest registered by phone, confirmed with the SMS code that PelnoLor sends, then profiled.</summary>
+    internal sealed class GuestRegistrationModel : NewGuestModel
+    {
+        private string _code;
+        private string _sentCode;
+
+        public GuestRegistrationModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
+            : base(orderId, viewManager, onError, operationService)
+        {
         }
 
         public string Code
@@ -190,38 +207,20 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                 return;
             }
 
-            var created = PluginContext.UserClient.CreateUser(new Dictionary<UserIdParam, object> { { UserIdParam.Phone, Phone } }).Data;
-            if (created == null || created.Status != PelnoLorStatus.Ok)
-            {
-                OperationService.AddErrorMessage(created?.Message ?? $"Не удалось зарегистрировать гостя {Phone}");
-                return;
-            }
-
-            OperationService.GetOrderById(OrderId).SetCheckinData(CheckinData.Parse(created), OperationService);
             var phone = Phone;
-            PluginContext.ViewSession.ShowView(() => GuestProfileView.Generator(phone, OrderId, ViewManager, OnError, OperationService));
+            if (CreateGuest(new Dictionary<UserIdParam, object> { { UserIdParam.Phone, phone } }) != null)
+                PluginContext.ViewSession.ShowView(() => GuestProfileView.Generator(phone, OrderId, ViewManager, OnError, OperationService));
         });
     }
 
     /// <summary>A new loyalty card issued to a guest: the guest registered with the phone and the card's number.</summary>
-    internal sealed class NewCardModel : OrderWindowModel
+    internal sealed class NewCardModel : NewGuestModel
     {
-        private string _phone;
         private string _cardNumber;
 
         public NewCardModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
             : base(orderId, viewManager, onError, operationService)
         {
-        }
-
-        public string Phone
-        {
-            get => _phone;
-            set
-            {
-                _phone = value?.Replace("+", string.Empty).Trim();
-                OnPropertyChanged(nameof(Phone));
-            }
         }
 
         public string CardNumber
@@ -236,18 +235,8 @@ namespace Plugin.PelnoLor.App.Wpf.Models
 
         public void Issue() => RunLoadingOperation(() =>
         {
-            var created = PluginContext.UserClient.CreateUser(new Dictionary<UserIdParam, object>
-            {
-                { UserIdParam.Phone, Phone },
-                { UserIdParam.Barcode, CardNumber }
-            }).Data;
-            if (created == null || created.Status != PelnoLorStatus.Ok)
-            {
-                OperationService.AddErrorMessage(created?.Message ?? $"Не удалось выдать карту {CardNumber}");
-                return;
-            }
-
-            CheckIn(created);
+            if (CreateGuest(new Dictionary<UserIdParam, object> { { UserIdParam.Phone, Phone }, { UserIdParam.Barcode, CardNumber } }) != null)
+                ShowGuestInfo();
         });
     }
 }
