@@ -158,6 +158,9 @@ namespace Example
             foreach (var message in front.Messages.ToList())
                 Console.WriteLine($"  message: {message}");
             front.Messages.Clear();
+            foreach (var popup in front.ViewManager.Shown.ToList())
+                Console.WriteLine($"  popup: {popup}");
+            front.ViewManager.Shown.Clear();
             return lines.Count;
         }
     }
