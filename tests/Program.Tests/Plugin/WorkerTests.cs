@@ -29,24 +29,28 @@ namespace Program.Tests.Plugin
         [Fact]
         public void Fiscalization_QuickPayOrdersAreFiscalizedOnce()
         {
-            Order paid = null, cash = null, known = null;
+            Order paid = null, plain = null, cash = null, known = null;
             using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true, frontSetUp: before =>
             {
-                paid = ClosedOrder(before, before.QuickPay);
+                paid = before.Front.AddOrder(("Soup", 150, 2), ("Tea", 40, 1));
+                paid.PaymentItems.Add(new PaymentItem { Sum = 34, Type = before.Front.PaymentTypes.Single(t => t.PaymentSystemKey == "PelnoLorDiscount") });
+                before.Front.CloseOrder(paid, before.QuickPay);
+                plain = ClosedOrder(before, before.QuickPay);
                 cash = ClosedOrder(before, before.Cash);
                 known = ClosedOrder(before, before.QuickPay);
                 before.Server.AtolConnector.Fiscalizations[$"ORDER-{known.Id}"] = new JObject();
             });
 
-            PluginStand.WaitFor(() => paid.ExternalData.ContainsKey("Fiscalized?") && known.ExternalData.ContainsKey("Fiscalized?"));
+            PluginStand.WaitFor(() => new[] { paid, plain, known }.All(order => order.ExternalData.ContainsKey("Fiscalized?")));
             using (var worker = Fiscalization())
                 worker.Elapsed();
 
             var receipt = stand.Server.AtolConnector.Fiscalizations[$"ORDER-{paid.Id}"];
-            Assert.Equal((340m, paid.Number.ToString(), "1"), ((decimal)receipt["amount"], (string)receipt["order"]["number"], (string)receipt["store_department_id"]));
-            Assert.Equal((20, 340m, 56.67m), ((int)receipt["vat_groups"][0]["vat_percent"], (decimal)receipt["vat_groups"][0]["amount"], (decimal)receipt["vat_groups"][0]["vat_sum"]));
+            Assert.Equal((306m, paid.Number.ToString(), "1"), ((decimal)receipt["amount"], (string)receipt["order"]["number"], (string)receipt["store_department_id"]));
+            Assert.Equal((20, 306m, 51m), ((int)receipt["vat_groups"][0]["vat_percent"], (decimal)receipt["vat_groups"][0]["amount"], (decimal)receipt["vat_groups"][0]["vat_sum"]));
+            Assert.Equal(340m, (decimal)stand.Server.AtolConnector.Fiscalizations[$"ORDER-{plain.Id}"]["amount"]);
             Assert.False(stand.Server.AtolConnector.Fiscalizations.ContainsKey($"ORDER-{cash.Id}"));
-            Assert.Equal(2, stand.Server.Requests.Count(r => r.Path == "api/v1/fiscalization/advance"));
+            Assert.Equal(3, stand.Server.Requests.Count(r => r.Path == "api/v1/fiscalization/advance"));
             Assert.Equal("true", known.ExternalData["Fiscalized?"]);
         }
 
