@@ -9,24 +9,17 @@ namespace Plugin.PelnoLor.App.Helpers
     /// </summary>
     public static class PhoneHelper
     {
+        /// <summary>The countries, each with its phone code and the culture whose phone mask the windows show.</summary>
         private static readonly (string Country, string Code, string CultureKey)[] Countries =
         {
             ("RU", "7", "ru-RU"),
-            ("KZ", "7", "kk-KZ"),
-            ("BY", "375", "be-BY"),
+            ("KZ", "7", "ru-RU"),
+            ("BY", "375", "by-BY"),
             ("UA", "380", "uk-UA"),
-            ("UZ", "998", "uz-Latn-UZ"),
-            ("KG", "996", "ky-KG"),
-            ("TJ", "992", "tg-Cyrl-TJ"),
-            ("TM", "993", "tk-TM"),
             ("AM", "374", "hy-AM"),
-            ("AZ", "994", "az-Latn-AZ"),
-            ("GE", "995", "ka-GE"),
-            ("MD", "373", "ro-MD"),
-            ("MN", "976", "mn-MN"),
-            ("RS", "381", "sr-Latn-RS"),
-            ("AE", "971", "ar-AE"),
-            ("TR", "90", "tr-TR")
+            ("PL", "48", "pl-PL"),
+            ("CZ", "420", "cs-CZ"),
+            ("US", "1", "en-US")
         };
 
         /// <summary>The phone codes, without the plus.</summary>
