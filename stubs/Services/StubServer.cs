@@ -70,6 +70,9 @@ namespace Stubs.Services
         /// <summary>Opens the Bravanex app's end of the local pipe of that name.</summary>
         public BravanexPipe StartBravanex(string pipeName) => Bravanex = new BravanexPipe(pipeName, _log);
 
+        /// <summary>How many of the next requests are answered 503, as by a server that is briefly down.</summary>
+        public int FailNextRequests { get; set; }
+
         /// <summary>Every request taken so far.</summary>
         public IReadOnlyList<StubRequest> Requests
         {
@@ -110,8 +113,15 @@ namespace Stubs.Services
                 StubResponse response;
                 try
                 {
+                    lock (_requests)
+                        if (FailNextRequests > 0 && FailNextRequests-- > 0)
+                            throw new InvalidOperationException("Service unavailable");
                     response = _handlers.Select(handler => handler(request)).FirstOrDefault(answer => answer != null)
                                ?? StubResponse.Status(404, new { status = "error", message = $"unknown path {request.Path}" });
+                }
+                catch (InvalidOperationException exception)
+                {
+                    response = StubResponse.Status(503, new { status = "error", message = exception.Message });
                 }
                 catch (Exception exception)
                 {

@@ -1,8 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using Clients.PelnoLor.Clients;
 using Clients.PelnoLor.Enums;
+using Clients.PelnoLor.Interfaces;
 using Clients.PelnoLor.Models;
 using Clients.PelnoLor.Params;
+using Clients.PelnoLor.ResponceContent;
+using LazyCache;
+using RestSharp;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -33,17 +38,43 @@ namespace Program.Tests.Clients
                 r => Assert.StartsWith("Bearer ", r.Headers["Authorization"]));
         }
 
+        private class ForgedLogin : ILoginClient
+        {
+            public IPelnoLorConfig Config { get; set; }
+
+            public RestResponse<LoginResponceContent> Login() =>
+                new RestResponse<LoginResponceContent> { Data = new LoginResponceContent { Token = "forged" } };
+        }
+
         [Fact]
-        public void Login_WrongPinIsRefusedAndNotCached()
+        public void Login_WrongPinAndForgedTokenAreRefusedAndFailuresNotCached()
         {
             using var stand = new PelnoLorStand();
             stand.Settings.PinCode = "0000";
 
             Assert.Null(stand.Login.Login().Data?.Token);
             Assert.Equal(401, (int)stand.Users.GetUserInfo(Phone("+70000000000"), 0).StatusCode);
+            var forged = new UserClient(new ForgedLogin { Config = stand.Settings }, null, null, new CachingService());
+            Assert.Equal(401, (int)forged.GetUserInfo(Phone("+70000000000"), 0).StatusCode);
 
             stand.Settings.PinCode = "1234";
             Assert.NotNull(stand.Login.Login().Data.Token);
+        }
+
+        [Fact]
+        public void Clients_CachedCallIsNotRepeatedAndSafeExecuteRetries()
+        {
+            using var stand = new PelnoLorStand();
+            CreateGuest(stand, "+79000000001", "Anna");
+
+            stand.Users.GetCategoriesList();
+            stand.Users.GetCategoriesList();
+            Assert.Single(stand.Server.Requests, r => r.Path.EndsWith("flat-categories-list"));
+
+            stand.Server.FailNextRequests = 2;
+            Assert.True(stand.Users.AddCustomVar("+79000000001", "Favorite_Dish", "soup").IsSuccessful);
+            Assert.Equal(3, stand.Server.Requests.Count(r => r.Path.EndsWith("custom-vars/add")));
+            Assert.Equal("soup", stand.Server.PelnoLor.FindUser("+79000000001").Vars["Favorite_Dish"]);
         }
 
         [Fact]
@@ -196,6 +227,7 @@ namespace Program.Tests.Clients
             var response = stand.Sender.SendSmsCode("+79000000001");
 
             Assert.False(response.IsSuccessful);
+            Assert.NotNull(response.ErrorException);
             Assert.Null(response.Data);
         }
     }
