@@ -168,16 +168,16 @@ namespace Program.Tests.QuickPay
         }
 
         [Fact]
-        public void HttpClientModule_ClientReachesTheServer()
+        public async System.Threading.Tasks.Task HttpClientModule_ClientReachesTheServer()
         {
             using var stand = new QuickPayStand();
             var factory = stand.Kernel.Get<IGenericHttpClient.Factory>();
 
             using var client = factory(new HttpClientOptions { BaseAddress = stand.Server.BaseUrl, Headers = { ["Authorization"] = "Api-Key k" } });
-            using var response = client.SendAsync(HttpMethod.Get, "api/merchant/v1/orders/none").Result;
+            using var response = await client.SendAsync(HttpMethod.Get, "api/merchant/v1/orders/none");
 
             Assert.Equal(404, (int)response.StatusCode);
-            Assert.Equal("ORDER_NOT_FOUND", client.ReadAsync<ZallaTix.Sdk.Models.Response<object>>(response).Result.ReasonCode);
+            Assert.Equal("ORDER_NOT_FOUND", (await client.ReadAsync<ZallaTix.Sdk.Models.Response<object>>(response)).ReasonCode);
             Assert.Contains(stand.Log.Messages, m => m.Contains("api/merchant/v1/orders/none") && m.Contains("404"));
         }
     }
