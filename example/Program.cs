@@ -64,7 +64,7 @@ namespace Example
                                 current = front.AddOrder(words.Skip(1).Select(ParseItem).ToArray());
                                 break;
                             case "delivery":
-                                var client = new Client { Name = words[1] };
+                                var client = new Client();
                                 client.Phones.Add(new Phone { Value = words[1] });
                                 current = front.AddDeliveryOrder(client, words.Skip(2).Select(ParseItem).ToArray());
                                 break;

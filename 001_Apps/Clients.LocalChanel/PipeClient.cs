@@ -11,15 +11,15 @@ namespace Clients.LocalChanel
     public class PipeClient : IPipeClient
     {
         private readonly object _sync = new object();
+        private const int ConnectTimeoutMilliseconds = 1000;
+
         private readonly string _pipeName;
-        private readonly TimeSpan _connectTimeout;
         private readonly ILogger _logger;
 
-        public PipeClient(string pipeName, ILogger logger = null, TimeSpan? connectTimeout = null)
+        public PipeClient(string pipeName, ILogger logger = null)
         {
             _pipeName = pipeName;
             _logger = logger ?? Log.Logger;
-            _connectTimeout = connectTimeout ?? TimeSpan.FromSeconds(1);
         }
 
         public void StartClient() => _logger.Information("Local pipe client of {PipeName} started", _pipeName);
@@ -31,7 +31,7 @@ namespace Clients.LocalChanel
                 try
                 {
                     using var pipe = new NamedPipeClientStream(".", _pipeName, PipeDirection.Out);
-                    pipe.Connect((int)_connectTimeout.TotalMilliseconds);
+                    pipe.Connect(ConnectTimeoutMilliseconds);
                     using var writer = new StreamWriter(pipe, new UTF8Encoding(false));
                     writer.WriteLine(JsonConvert.SerializeObject(message, Formatting.None));
                     writer.Flush();

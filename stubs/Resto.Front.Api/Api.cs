@@ -153,7 +153,6 @@ namespace Resto.Front.Api.Data.Brd
 
     public interface IClient
     {
-        string Name { get; }
         IReadOnlyList<IPhone> Phones { get; }
     }
 }
@@ -294,7 +293,6 @@ namespace Resto.Front.Api.Data.Organization
     {
         Guid Id { get; }
         string Name { get; }
-        decimal Price { get; }
         decimal VatPercent { get; }
         bool IsActive { get; }
     }
@@ -304,7 +302,6 @@ namespace Resto.Front.Api.Data.Organization.Sections
 {
     public interface IRestaurantSection
     {
-        string Name { get; }
         bool OrderItemCommentsEnabled { get; }
     }
 }
@@ -340,7 +337,6 @@ namespace Resto.Front.Api.Editors
     /// <summary>What a submitted edit session changed.</summary>
     public interface ISubmittedEntities
     {
-        IReadOnlyList<Guid> ChangedOrderIds { get; }
     }
 
     /// <summary>Edits that change an order only when they are submitted.</summary>

@@ -29,7 +29,6 @@ namespace Resto.Front.Api.InMemory
     {
         public Guid Id { get; } = Guid.NewGuid();
         public string Name { get; set; }
-        public decimal Price { get; set; }
         public decimal VatPercent { get; set; }
         public bool IsActive { get; set; } = true;
     }
@@ -56,13 +55,12 @@ namespace Resto.Front.Api.InMemory
 
     public class RestaurantSection : IRestaurantSection
     {
-        public string Name { get; set; }
         public bool OrderItemCommentsEnabled { get; set; } = true;
     }
 
     public class Table : ITable
     {
-        public RestaurantSection RestaurantSection { get; set; } = new RestaurantSection { Name = "Hall" };
+        public RestaurantSection RestaurantSection { get; set; } = new RestaurantSection();
         IRestaurantSection ITable.RestaurantSection => RestaurantSection;
     }
 
@@ -99,7 +97,6 @@ namespace Resto.Front.Api.InMemory
 
     public class Client : IClient
     {
-        public string Name { get; set; }
         public List<Phone> Phones { get; } = new List<Phone>();
         IReadOnlyList<IPhone> IClient.Phones => Phones.ToList();
     }
@@ -146,7 +143,6 @@ namespace Resto.Front.Api.InMemory
 
     internal class SubmittedEntities : ISubmittedEntities
     {
-        public IReadOnlyList<Guid> ChangedOrderIds { get; set; }
     }
 
     public class EditSession : IEditSession
@@ -248,11 +244,6 @@ namespace Resto.Front.Api.InMemory
             return Disposable.Create(() => { lock (_handlers) _handlers.Remove(handler); });
         }
 
-        public int Count
-        {
-            get { lock (_handlers) return _handlers.Count; }
-        }
-
         /// <summary>Gives the value to each handler until one takes it.</summary>
         public bool Fire(T value)
         {
@@ -335,18 +326,18 @@ namespace Resto.Front.Api.InMemory
                 order.LastChangedTerminalId = Terminal.Id;
                 order.Waiter = CurrentUser;
                 order.Tables.Add(new Table());
-                order.Items.AddRange(items.Select(i => new OrderItem { Product = ProductNamed(i.Name, i.Price), Price = i.Price, Amount = i.Amount }));
+                order.Items.AddRange(items.Select(i => new OrderItem { Product = ProductNamed(i.Name), Price = i.Price, Amount = i.Amount }));
                 Orders.Add(order);
             }
 
             return order;
         }
 
-        private Product ProductNamed(string name, decimal price)
+        private Product ProductNamed(string name)
         {
             var product = Products.FirstOrDefault(p => p.Name == name);
             if (product == null)
-                Products.Add(product = new Product { Name = name, Price = price, VatPercent = 20 });
+                Products.Add(product = new Product { Name = name, VatPercent = 20 });
             return product;
         }
 
@@ -523,7 +514,7 @@ namespace Resto.Front.Api.InMemory
                     edit(FindOrder(orderId) ?? throw new EntityNotFoundException($"Order {orderId} not found"));
             }
 
-            return new SubmittedEntities { ChangedOrderIds = edits.Select(e => e.OrderId).Distinct().ToList() };
+            return new SubmittedEntities();
         }
 
         public void DeleteExternalPaymentItem(IPaymentItem paymentItem, IOrderStub order, ICredentials credentials)

@@ -31,9 +31,6 @@ namespace Stubs.Services
 
         public Dictionary<string, QuickPayOrder> Orders { get; } = new Dictionary<string, QuickPayOrder>();
 
-        /// <summary>While set, every payment is answered 503.</summary>
-        public bool Unavailable { get; set; }
-
         /// <summary>A sale token that a guest's QuickPay app gave.</summary>
         public void GiveToken(string token, SaleTokenState state = SaleTokenState.Unpaid)
         {
@@ -83,8 +80,6 @@ namespace Stubs.Services
 
         private StubResponse Pay(JObject body)
         {
-            if (Unavailable)
-                return Answer(503, reason: "QuickPay is unavailable");
             var token = (string)body["quickpaySession"];
             var orderId = (string)body["orderId"];
             if (token == null || !_tokens.TryGetValue(token, out var state))

@@ -113,15 +113,17 @@ namespace Stubs.Services
                 StubResponse response;
                 try
                 {
+                    bool unavailable;
                     lock (_requests)
-                        if (FailNextRequests > 0 && FailNextRequests-- > 0)
-                            throw new InvalidOperationException("Service unavailable");
-                    response = _handlers.Select(handler => handler(request)).FirstOrDefault(answer => answer != null)
+                    {
+                        unavailable = FailNextRequests > 0;
+                        if (unavailable)
+                            FailNextRequests--;
+                    }
+                    response = unavailable
+                        ? StubResponse.Status(503, new { status = "error", message = "service unavailable" })
+                        : _handlers.Select(handler => handler(request)).FirstOrDefault(answer => answer != null)
                                ?? StubResponse.Status(404, new { status = "error", message = $"unknown path {request.Path}" });
-                }
-                catch (InvalidOperationException exception)
-                {
-                    response = StubResponse.Status(503, new { status = "error", message = exception.Message });
                 }
                 catch (Exception exception)
                 {

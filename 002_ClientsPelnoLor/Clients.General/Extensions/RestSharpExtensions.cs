@@ -26,7 +26,7 @@ namespace Clients.General.Extensions
             return text == null ? request : request.AddParameter(name, text);
         }
 
-        public static string ToParameterValue(object value)
+        private static string ToParameterValue(object value)
         {
             switch (value)
             {

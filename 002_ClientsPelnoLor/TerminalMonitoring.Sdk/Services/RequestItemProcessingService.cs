@@ -10,13 +10,13 @@ namespace TerminalMonitoring.Sdk.Services
     /// </summary>
     public class RequestItemProcessingService : IRequestItemProcessingService
     {
-        private readonly ILogger _logger;
-        private readonly TimeSpan _slowRequest;
+        private static readonly TimeSpan SlowRequest = TimeSpan.FromSeconds(3);
 
-        public RequestItemProcessingService(ILogger logger, TimeSpan? slowRequest = null)
+        private readonly ILogger _logger;
+
+        public RequestItemProcessingService(ILogger logger)
         {
             _logger = logger ?? Log.Logger;
-            _slowRequest = slowRequest ?? TimeSpan.FromSeconds(3);
         }
 
         public void Process(HttpRequestMessage request, HttpResponseMessage response, TimeSpan duration, Exception exception = null)
@@ -25,7 +25,7 @@ namespace TerminalMonitoring.Sdk.Services
                 _logger.Warning(exception, "Request {Method} {Uri} failed after {Duration} ms", request.Method, request.RequestUri, (int)duration.TotalMilliseconds);
             else if (response == null || !response.IsSuccessStatusCode)
                 _logger.Warning("Request {Method} {Uri} answered {StatusCode} after {Duration} ms", request.Method, request.RequestUri, (int?)response?.StatusCode, (int)duration.TotalMilliseconds);
-            else if (duration > _slowRequest)
+            else if (duration > SlowRequest)
                 _logger.Warning("Request {Method} {Uri} took {Duration} ms", request.Method, request.RequestUri, (int)duration.TotalMilliseconds);
         }
     }

@@ -138,7 +138,7 @@ namespace Program.Tests.Plugin
         {
             using var stand = new PluginStand();
             stand.Server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = "7", Phone = "79000000001", FirstName = "Anna" });
-            var client = new Client { Name = "Anna" };
+            var client = new Client();
             client.Phones.Add(new Phone { Value = "+79000000001" });
 
             var delivery = stand.Front.AddDeliveryOrder(client, ("Soup", 150, 1), ("Pizza", 500, 1));
@@ -156,7 +156,7 @@ namespace Program.Tests.Plugin
         {
             using var stand = new PluginStand();
 
-            var delivery = stand.Front.AddDeliveryOrder(new Client { Name = "Nobody" }, ("Soup", 150, 1));
+            var delivery = stand.Front.AddDeliveryOrder(new Client(), ("Soup", 150, 1));
 
             System.Threading.Thread.Sleep(1500);
             Assert.Null(delivery.Items.Single().Comment);

@@ -91,7 +91,7 @@ namespace Program.Tests.QuickPay
             var down = stand.Front.AddOrder(("Tea", 90, 1));
             stand.Server.QuickPay.GiveToken("bst-down", SaleTokenState.Paying);
             stand.Service.AddYToken(down, "bst-down", stand.Front);
-            stand.Server.QuickPay.Unavailable = true;
+            stand.Server.FailNextRequests = 1;
             Assert.Equal("Ошибка при оплате ZallaTix", Assert.Throws<PaymentActionFailedException>(() => stand.Pay(down)).Message);
             Assert.Null(stand.Service.GetToken(down, stand.Front));
 

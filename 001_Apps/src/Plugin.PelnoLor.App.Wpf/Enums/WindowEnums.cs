@@ -11,7 +11,6 @@ namespace Plugin.PelnoLor.App.Wpf.Enums
     public enum PromocodeAction
     {
         Default,
-        MtsPremium,
-        MtsCashback
+        MtsPremium
     }
 }

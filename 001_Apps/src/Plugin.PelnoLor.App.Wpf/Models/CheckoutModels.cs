@@ -32,6 +32,13 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         protected Action<Exception> OnError { get; }
         protected IOperationService OperationService { get; }
 
+        /// <summary>Keeps what the cashier typed, trimmed, and tells the window.</summary>
+        protected void SetInput(ref string field, string value, string propertyName)
+        {
+            field = value?.Trim();
+            OnPropertyChanged(propertyName);
+        }
+
         protected CheckinData CheckinData => OperationService.GetOrderById(OrderId).GetCheckinData(OperationService);
 
         public void GoToBackPopUp() =>
@@ -81,11 +88,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         public string Promocode
         {
             get => _promocode;
-            set
-            {
-                _promocode = value?.Trim();
-                OnPropertyChanged(nameof(Promocode));
-            }
+            set => SetInput(ref _promocode, value, nameof(Promocode));
         }
 
         public void Apply() => RunLoadingOperation(() =>
@@ -115,7 +118,6 @@ namespace Plugin.PelnoLor.App.Wpf.Models
             Message = action switch
             {
                 PromocodeAction.MtsPremium => CultureHelper.GetCultureString("string_mts_pass_applied_successfully"),
-                PromocodeAction.MtsCashback => CultureHelper.GetCultureString("string_mts_cashback_applied_successfully"),
                 _ => $"{CultureHelper.GetCultureString("string_successfully")}: {order.GetPromocodeData()}"
             };
             ServiceMessage = PromocodeHelper.TryGetServiceMessage(order.GetPromocodeData(), CheckinData?.UserPhone);
@@ -146,11 +148,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         public string Phone
         {
             get => _phone;
-            set
-            {
-                _phone = value?.Replace("+", string.Empty).Trim();
-                OnPropertyChanged(nameof(Phone));
-            }
+            set => SetInput(ref _phone, value?.Replace("+", string.Empty), nameof(Phone));
         }
 
         /// <summary>The guest created with these ids and checked in to the order; null where PelnoLor refused.</summary>
@@ -183,11 +181,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         public string Code
         {
             get => _code;
-            set
-            {
-                _code = value?.Trim();
-                OnPropertyChanged(nameof(Code));
-            }
+            set => SetInput(ref _code, value, nameof(Code));
         }
 
         public void SendCode() => RunLoadingOperation(() =>
@@ -226,11 +220,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
         public string CardNumber
         {
             get => _cardNumber;
-            set
-            {
-                _cardNumber = value?.Trim();
-                OnPropertyChanged(nameof(CardNumber));
-            }
+            set => SetInput(ref _cardNumber, value, nameof(CardNumber));
         }
 
         public void Issue() => RunLoadingOperation(() =>

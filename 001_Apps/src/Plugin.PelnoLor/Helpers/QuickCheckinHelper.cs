@@ -22,7 +22,7 @@ namespace Plugin.PelnoLor.App.Helpers
         private static readonly string[] Prefixes = { "s_p:", "s-p:", "ы_зЖ" };
 
         /// <summary>Who the quick check-in code names.</summary>
-        public static KeyValuePair<UserIdParam, object> GetUserId(string code)
+        private static KeyValuePair<UserIdParam, object> GetUserId(string code)
         {
             var value = code.Replace("\n", string.Empty).Trim();
             foreach (var prefix in Prefixes)

@@ -8,26 +8,14 @@ namespace Clients.PelnoLor.Models
         [JsonProperty("total_price")]
         public decimal TotalPrice { get; set; }
 
-        [JsonProperty("total_discount")]
-        public decimal TotalDiscount { get; set; }
-
         [JsonProperty("positions")]
         public ReadOnlyCollection<PurchaseCartPosition> Positions { get; set; }
-
-        [JsonProperty("text_blocks")]
-        public ReadOnlyCollection<PurchaseCartTextBlock> TextBlocks { get; set; }
     }
 
     public class PurchaseCartPosition
     {
-        [JsonProperty("num")]
-        public int Num { get; set; }
-
         [JsonProperty("product")]
         public PositionProduct Product { get; set; }
-
-        [JsonProperty("category")]
-        public PositionCategory Category { get; set; }
 
         [JsonProperty("quantity")]
         public decimal Quantity { get; set; }
@@ -35,9 +23,7 @@ namespace Clients.PelnoLor.Models
         [JsonProperty("price")]
         public decimal Price { get; set; }
 
-        [JsonProperty("total_price")]
-        public decimal TotalPrice { get; set; }
-
+        /// <summary>The discount of the marketing actions and promocodes on this position.</summary>
         [JsonProperty("discount")]
         public decimal Discount { get; set; }
     }

@@ -12,8 +12,5 @@ namespace Clients.PelnoLor.Models
 
         [JsonProperty("price")]
         public decimal Price { get; set; }
-
-        [JsonProperty("points_delta")]
-        public decimal PointsDelta { get; set; }
     }
 }

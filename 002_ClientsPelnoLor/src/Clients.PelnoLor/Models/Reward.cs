@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 
 namespace Clients.PelnoLor.Models
@@ -10,8 +9,5 @@ namespace Clients.PelnoLor.Models
 
         [JsonProperty("amount")]
         public decimal Amount { get; set; }
-
-        [JsonProperty("gifts")]
-        public ReadOnlyCollection<Gift> Gifts { get; set; }
     }
 }

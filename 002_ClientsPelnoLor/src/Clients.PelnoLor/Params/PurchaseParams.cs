@@ -9,16 +9,13 @@ namespace Clients.PelnoLor.Params
         [EnumMember(Value = "payment_type")] PaymentType,
         [EnumMember(Value = "discount")] Discount,
         [EnumMember(Value = "promocodes")] Promocodes,
-        [EnumMember(Value = "attributes")] Attributes,
-        [EnumMember(Value = "store_department_id")] StoreDepartmentId
+        [EnumMember(Value = "attributes")] Attributes
     }
 
     public enum CalcParam
     {
         [EnumMember(Value = "items")] Items,
         [EnumMember(Value = "promocodes")] Promocodes,
-        [EnumMember(Value = "premium_client_id")] Premium,
-        [EnumMember(Value = "attributes")] Attributes,
-        [EnumMember(Value = "store_department_id")] StoreDepartmentId
+        [EnumMember(Value = "premium_client_id")] Premium
     }
 }

@@ -4,12 +4,7 @@ namespace Clients.PelnoLor.Params
 {
     public enum CreateUserParam
     {
-        [EnumMember(Value = "name")] FirstName,
-        [EnumMember(Value = "surname")] LastName,
-        [EnumMember(Value = "middle_name")] MiddleName,
-        [EnumMember(Value = "birth_date")] BirthDate,
-        [EnumMember(Value = "sex")] Sex,
-        [EnumMember(Value = "email")] Email
+        [EnumMember(Value = "name")] FirstName
     }
 
     public enum UpdateUserParam

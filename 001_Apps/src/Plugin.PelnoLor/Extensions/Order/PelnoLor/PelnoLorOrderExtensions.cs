@@ -128,6 +128,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
                 { CreatePurchaseParam.Items, order.GetPelnoLorProducts() },
                 { CreatePurchaseParam.PaymentType, attributes.PaymentType },
                 { CreatePurchaseParam.Discount, order.Payments.Where(p => p.Type.Id == discountTypeId).Sum(p => p.Sum) },
+                { CreatePurchaseParam.Promocodes, order.GetPromocodeData() },
                 { CreatePurchaseParam.Attributes, attributes }
             };
 
