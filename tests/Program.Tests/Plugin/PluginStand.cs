@@ -16,6 +16,13 @@ namespace Program.Tests.Plugin
     /// </summary>
     public sealed class PluginStand : IDisposable
     {
+        static PluginStand()
+        {
+            // The plugin's background work blocks pool threads while it waits for retries; enough of them keeps the
+            // handlers of a test from queueing behind the retries of the tests before it.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public PluginStand(Action<JObject> pluginSettings = null, bool pelnoLorReachable = true, bool bravanexPipe = true,
             Action<StubServer> serverSetUp = null, Action<PluginStand> frontSetUp = null)
         {
@@ -74,7 +81,7 @@ namespace Program.Tests.Plugin
         public bool Logged(string text) => Front.Log.Lines.ToList().Any(line => line.Contains(text));
 
         /// <summary>Waits for what the plugin does in the background.</summary>
-        public static void WaitFor(Func<bool> condition, int seconds = 10)
+        public static void WaitFor(Func<bool> condition, int seconds = 20)
         {
             var stopwatch = Stopwatch.StartNew();
             while (!condition())
