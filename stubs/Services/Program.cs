@@ -9,13 +9,13 @@ namespace Stubs.Services
     public static class Program
     {
         /// <summary>
-        /// Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [--promocode NUMBER:DISCOUNT_PERCENT ...] [DEPARTMENT_ID:KEY:PIN ...]
+        /// Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [--promocode NUMBER:DISCOUNT_PERCENT ...] [--mts-premium CLIENT_ID ...] [DEPARTMENT_ID:KEY:PIN ...]
         /// </summary>
         public static int Main(string[] args)
         {
             if (args.Length < 1 || !int.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [--promocode NUMBER:DISCOUNT_PERCENT ...] [DEPARTMENT_ID:KEY:PIN ...]");
+                Console.Error.WriteLine("usage: Stubs.Services PORT [--bravanex PIPE_NAME] [--guest PHONE:FIRST_NAME ...] [--remote-config DEPARTMENT_ID=JSON_FILE ...] [--promocode NUMBER:DISCOUNT_PERCENT ...] [--mts-premium CLIENT_ID ...] [DEPARTMENT_ID:KEY:PIN ...]");
                 return 2;
             }
 
@@ -40,6 +40,12 @@ namespace Stubs.Services
                     {
                         var promocode = args[++i].Split(':');
                         server.PelnoLor.Promocodes.Add(new PelnoLorApi.Promocode { Number = promocode[0], DiscountPercent = decimal.Parse(promocode[1]) });
+                        continue;
+                    }
+
+                    if (args[i] == "--mts-premium" && i + 1 < args.Length)
+                    {
+                        server.PelnoLor.PremiumClients.Add(args[++i]);
                         continue;
                     }
 

@@ -7,6 +7,7 @@ using Clients.General.Enums;
 using Clients.General.Settings;
 using LazyCache;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Polly;
 using RestSharp;
 using Serilog;
@@ -74,7 +75,7 @@ namespace Clients.General.Extensions
         }
 
         /// <summary>
-        /// Executes the request once per <paramref name="lifetime"/>: a successful response is kept in the cache under
+        /// Executes the request once per <paramref name="lifetime"/>: a successful response that is not a refusal (body status "error") is kept in the cache under
         /// <paramref name="cacheKey"/> (by default the method, the address and the parameters of the request).
         /// </summary>
         public static RestResponse<T> CachedExecute<T>(this RestClient client, RestRequest request, ILogger logger, IAppCache appCache,
@@ -85,9 +86,21 @@ namespace Clients.General.Extensions
                 return cached;
 
             var response = client.Execute<T>(request, logger, loggingSettings);
-            if (response.IsSuccessful)
+            if (response.IsSuccessful && !IsRefusal(response.Content))
                 appCache.Add(key, response, DateTimeOffset.Now.Add(lifetime ?? DefaultCacheLifetime));
             return response;
+        }
+
+        private static bool IsRefusal(string content)
+        {
+            try
+            {
+                return content != null && string.Equals((string)JObject.Parse(content)["status"], "error", StringComparison.OrdinalIgnoreCase);
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
         }
 
         private static string GetCacheKey(RestClient client, RestRequest request)

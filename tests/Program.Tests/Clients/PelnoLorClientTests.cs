@@ -62,10 +62,12 @@ namespace Program.Tests.Clients
         }
 
         [Fact]
-        public void Clients_CachedCallIsNotRepeatedAndSafeExecuteRetries()
+        public void Clients_CachedCallIsNotRepeatedRefusalIsNotCachedAndSafeExecuteRetries()
         {
             using var stand = new PelnoLorStand();
+            Assert.Equal(PelnoLorStatus.Error, stand.Users.GetUserInfo(Phone("+79000000001")).Data.Status);
             CreateGuest(stand, "+79000000001", "Anna");
+            Assert.Equal("Anna", stand.Users.GetUserInfo(Phone("+79000000001")).Data.FirstName);
 
             stand.Users.GetCategoriesList();
             stand.Users.GetCategoriesList();

@@ -106,19 +106,29 @@ namespace Program.Tests.Plugin
             Assert.True(stand.Logged("deleted from PelnoLor"));
         }
 
-        [Fact]
-        public void FailedQuickPayPayment_TagsTheGuest()
+        private static void FailQuickPayPayment(PluginStand stand, Order order, string token)
         {
-            using var stand = new PluginStand();
-            var order = stand.Front.AddOrder(("Soup", 150, 1));
-            CheckIn(stand, order, "79000000001", "Anna");
-            stand.Server.QuickPay.GiveToken("bst-unpaid");
-            PluginContext.PriroTiaService.AddYToken(order, "bst-unpaid", stand.Front);
+            stand.Server.QuickPay.GiveToken(token);
+            PluginContext.PriroTiaService.AddYToken(order, token, stand.Front);
 
             Assert.ThrowsAny<Exception>(() => PluginContext.Kernel.Get<PriroTiaPaymentProcessor>().Pay(150, order,
                 new PaymentItem { Type = stand.QuickPay, Sum = 150 }, Guid.NewGuid(), null, stand.Front.Cashier, stand.Front, null, stand.Front.ViewManager, null));
+        }
+
+        [Fact]
+        public void FailedQuickPayPayment_TagsTheGuestAndPassesAnOrderWithoutOne()
+        {
+            using var stand = new PluginStand();
+            var guestless = stand.Front.AddOrder(("Tea", 40, 1));
+            FailQuickPayPayment(stand, guestless, "bst-unpaid-1");
+            PluginStand.WaitFor(() => stand.Logged("QuickPay Failed Payment Event"));
+
+            var order = stand.Front.AddOrder(("Soup", 150, 1));
+            CheckIn(stand, order, "79000000001", "Anna");
+            FailQuickPayPayment(stand, order, "bst-unpaid-2");
 
             PluginStand.WaitFor(() => stand.Server.PelnoLor.FindUser("79000000001").Tags.Contains("YA.PAY.ERROR.USER_DID_NOT_START_PAYMENT"));
+            Assert.Single(stand.Server.Requests, r => r.Path.EndsWith("tags/add"));
         }
 
         [Fact]

@@ -60,6 +60,8 @@ namespace Plugin.PelnoLor.App.Handlers
             
             // Получение данных чекина
             var checkinData = order.GetCheckinData();
+            if (checkinData is null)
+                return;
 
             // Удаление у пользователя тега об ошибке платежа
             PluginContext.UserClient.DeleteUserTags(
