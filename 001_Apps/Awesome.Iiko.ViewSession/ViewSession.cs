@@ -8,13 +8,13 @@ using Serilog;
 namespace Awesome.Iiko.ViewSession
 {
     /// <summary>
-    /// The plugin's windows, one at a time, on a window thread of their own. Showing a window from outside the session
-    /// waits until the session's last window is closed; showing one from a window of the session replaces that window.
+    /// The plugin's windows, one at a time, on a window thread of their own. Showing a window while the session has none
+    /// starts the session and waits until its last window is closed; showing one while it has a window replaces that
+    /// window on the window's own thread, before the window is closed, and the session goes on.
     /// WPF types stay inside <see cref="Show"/>: where WPF can't run, a window fails to open and is logged.
     /// </summary>
     public class ViewSession
     {
-        private readonly ManualResetEventSlim _ended = new ManualResetEventSlim(true);
         private IView _currentView;
 
         public IView CurrentView => _currentView;
@@ -23,23 +23,22 @@ namespace Awesome.Iiko.ViewSession
         {
             try
             {
-                if (_currentView?.Dispatcher.CheckAccess() == true)
+                var current = _currentView;
+                if (current != null)
                 {
-                    Replace(generator);
+                    current.Dispatcher.Invoke(() => Replace(generator));
                     return;
                 }
 
-                Close();
-                _ended.Reset();
-                var thread = new Thread(() => Run(generator)) { IsBackground = true, Name = "view-session" };
+                using var ended = new ManualResetEventSlim();
+                var thread = new Thread(() => Run(generator, ended)) { IsBackground = true, Name = "view-session" };
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
-                _ended.Wait();
+                ended.Wait();
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "The window could not be shown: {ErrorMessage}", ex.Message);
-                _ended.Set();
             }
         }
 
@@ -57,7 +56,7 @@ namespace Awesome.Iiko.ViewSession
             }
         }
 
-        private void Run(Func<IView> generator)
+        private void Run(Func<IView> generator, ManualResetEventSlim ended)
         {
             try
             {
@@ -70,8 +69,9 @@ namespace Awesome.Iiko.ViewSession
             }
             finally
             {
-                _currentView = null;
-                _ended.Set();
+                if (_currentView?.Dispatcher.CheckAccess() == true)
+                    _currentView = null;
+                ended.Set();
             }
         }
 
@@ -80,8 +80,8 @@ namespace Awesome.Iiko.ViewSession
             var previous = _currentView;
             var view = generator();
             _currentView = view;
-            Show(view);
             previous?.Close();
+            Show(view);
         }
 
         private static void RunWindowThread() => Dispatcher.Run();

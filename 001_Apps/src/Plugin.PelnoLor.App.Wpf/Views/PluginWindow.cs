@@ -8,7 +8,9 @@ using Plugin.PelnoLor.App.Wpf.Interfaces;
 namespace Plugin.PelnoLor.App.Wpf.Views
 {
     /// <summary>
-    /// A window of the plugin: shown by the view session, bound to its view model, taking scans where the view model does.
+    /// A window of the plugin: shown by the view session, bound to its view model, taking scans where the view model does
+    /// from the moment it is shown. The model of a window that another one replaced is left undisposed: the operation that
+    /// replaced it may still be running.
     /// </summary>
     public class PluginWindow : Window, IView
     {
@@ -32,11 +34,12 @@ namespace Plugin.PelnoLor.App.Wpf.Views
             viewModel.Window = this;
             DataContext = viewModel;
             if (viewModel is IBarcodeScannedHandler handler)
-                _scanner = new WindowBarcodeScanner(this, handler.OnBarcodeScanned);
+                SourceInitialized += (_, __) => _scanner = new WindowBarcodeScanner(this, handler.OnBarcodeScanned);
             Closed += (_, __) =>
             {
                 _scanner?.Dispose();
-                viewModel.Model?.Dispose();
+                if (ReferenceEquals(PluginContext.ViewSession.CurrentView, this))
+                    viewModel.Model?.Dispose();
             };
         }
     }
