@@ -27,7 +27,10 @@ namespace Plugin.PelnoLor.App.Wpf.Base
             ViewModel?.RaisePropertyChanged(propertyName);
         }
 
-        /// <summary>Runs the operation away from the window, which shows that it is loading meanwhile.</summary>
+        /// <summary>
+        /// Runs the operation away from the window, which shows that it is loading meanwhile and asks its commands again
+        /// when it ends.
+        /// </summary>
         protected void RunLoadingOperation(Action operation)
         {
             SetLoading(true);
@@ -45,6 +48,7 @@ namespace Plugin.PelnoLor.App.Wpf.Base
                 {
                     ClearLoadingMessage();
                     SetLoading(false);
+                    ViewModel?.RequeryCommands();
                 }
             });
         }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Input;
 
 namespace Plugin.PelnoLor.App.Wpf.Base
 {
@@ -37,6 +38,9 @@ namespace Plugin.PelnoLor.App.Wpf.Base
             var window = Window;
             window?.Dispatcher.Invoke(window.Close);
         }
+
+        /// <summary>Has WPF ask the window's commands again whether they can run.</summary>
+        public void RequeryCommands() => Window?.Dispatcher.Invoke(CommandManager.InvalidateRequerySuggested);
 
         /// <summary>The culture of the window's guest, which picks the mask of the phone.</summary>
         public string CultureKey

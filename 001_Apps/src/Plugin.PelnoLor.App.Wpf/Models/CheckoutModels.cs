@@ -106,6 +106,15 @@ namespace Plugin.PelnoLor.App.Wpf.Models
             var promocode = Promocode;
             PluginContext.ViewSession.ShowView(() => ErrorPromocodeView.Generator(OrderId, ViewManager, OnError, OperationService, promocode, _parent));
         });
+
+        /// <summary>Back to the window that the promocode was typed from.</summary>
+        public void Back()
+        {
+            if (_parent == WindowsParrent.OrderGuestInfo)
+                ShowGuestInfo();
+            else
+                GoToBackPopUp();
+        }
     }
 
     /// <summary>Tells that the promocode or the MTS offer was applied, then goes on to the guest or the loyalty program.</summary>

@@ -110,7 +110,7 @@ namespace Plugin.PelnoLor.App.Wpf.ViewModels
         public new UsePromocodeModel Model => base.Model as UsePromocodeModel;
 
         public RelayCommand ApplyCommand => new RelayCommand(_ => Model.Apply(), _ => !string.IsNullOrWhiteSpace(Model.Promocode));
-        public RelayCommand BackCommand => new RelayCommand(Model.GoToBackPopUp);
+        public RelayCommand BackCommand => new RelayCommand(Model.Back);
     }
 
     internal sealed class PromocodeResultViewModel : BaseViewModel

@@ -126,7 +126,6 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
         private readonly IViewManager _viewManager;
         private bool _successStage;
         private bool _failStage;
-        private bool _isInputting;
 
         public MtsPremiumConfiguratorModel(IViewManager viewManager)
         {
@@ -159,17 +158,6 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
 
         public bool DefaultStage => !SuccessStage && !FailStage;
 
-        /// <summary>While the cashier types on the on-screen keyboard, which the window makes room for.</summary>
-        public bool IsInputting
-        {
-            get => _isInputting;
-            private set
-            {
-                _isInputting = value;
-                OnPropertyChanged(nameof(IsInputting));
-            }
-        }
-
         private void SetStage(ref bool stage, bool value, string propertyName)
         {
             stage = value;
@@ -177,18 +165,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
             OnPropertyChanged(nameof(DefaultStage));
         }
 
-        private string Input(string title, string text)
-        {
-            IsInputting = true;
-            try
-            {
-                return _viewManager.ShowKeyboard(title, text, 100) ?? text;
-            }
-            finally
-            {
-                IsInputting = false;
-            }
-        }
+        private string Input(string title, string text) => _viewManager.ShowKeyboard(title, text, 100) ?? text;
 
         public void ShowAuthorizationTokenKeyboard() => AuthorizationToken = Input("Токен авторизации МТС Premium", AuthorizationToken);
 
@@ -270,14 +247,22 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
 
         public bool CanCheckAccess(object parameter) => Uri.TryCreate(Server, UriKind.Absolute, out _);
 
-        /// <summary>Logs in to PelnoLor with the settings entered, not yet saved, and shows whether it took them.</summary>
-        public void CheckAccess(object parameter) => RunLoadingOperation(() =>
+        private PelnoLorConfig Entered() =>
+            new PelnoLorConfig { Server = Server, StoreDepartmentId = StoreDepartmentId, StoreDepartmentKey = StoreDepartmentKey, PinCode = PinCode };
+
+        /// <summary>Whether PelnoLor lets the department of these settings log in.</summary>
+        internal static bool LogsIn(PelnoLorConfig config)
         {
-            var config = new PelnoLorConfig { Server = Server, StoreDepartmentId = StoreDepartmentId, StoreDepartmentKey = StoreDepartmentKey, PinCode = PinCode };
             var login = new LoginClient(() => config, Log.Logger, PluginContext.Kernel.Get<IRequestItemProcessingService>(),
                 new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))));
             var response = login.Login();
-            Access = response.IsSuccessful && !string.IsNullOrEmpty(response.Data?.Token) ? AccessStatus.Success : AccessStatus.Fail;
+            return response.IsSuccessful && !string.IsNullOrEmpty(response.Data?.Token);
+        }
+
+        /// <summary>Logs in to PelnoLor with the settings entered, not yet saved, and shows whether it took them.</summary>
+        public void CheckAccess(object parameter) => RunLoadingOperation(() =>
+        {
+            Access = LogsIn(Entered()) ? AccessStatus.Success : AccessStatus.Fail;
             Log.Information("PelnoLor access check of department {DepartmentId}: {Access}", StoreDepartmentId, Access);
         });
 
@@ -293,7 +278,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
         public bool CanOpenKioskConfigurator(object parameter) => Access == AccessStatus.Success;
 
         public void OpenKioskConfigurator(object parameter) =>
-            PluginContext.ViewSession.ShowView(() => KioskConfiguratorView.Generator());
+            PluginContext.ViewSession.ShowView(() => KioskConfiguratorView.Generator(Entered()));
     }
 
     /// <summary>
@@ -306,10 +291,8 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
         private string _kioskCode;
         private bool _isSuccess;
 
-        public KioskConfiguratorModel()
-        {
-            CreateCode(null);
-        }
+        /// <summary>The settings that passed the check of the PelnoLor settings window.</summary>
+        internal PelnoLorConfig Config { get; set; }
 
         public BitmapImage QRCode
         {
@@ -345,11 +328,10 @@ namespace Plugin.PelnoLor.App.Wpf.Models.Config
 
         public void CreateCode(object parameter) => RunLoadingOperation(() =>
         {
-            var config = PluginContext.Kernel.Get<PelnoLorConfigLoader>().Load();
-            IsSuccess = PluginContext.Kernel.Get<Clients.PelnoLor.Interfaces.ILoginClient>().Login().Data?.Token != null;
+            IsSuccess = PelnoLorConfiguratorModel.LogsIn(Config);
             if (!IsSuccess)
                 return;
-            KioskCode = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(config)));
+            KioskCode = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(Config)));
             var png = new PngByteQRCode(new QRCodeGenerator().CreateQrCode(KioskCode, QRCodeGenerator.ECCLevel.Q)).GetGraphic(10);
             var image = new BitmapImage();
             image.BeginInit();

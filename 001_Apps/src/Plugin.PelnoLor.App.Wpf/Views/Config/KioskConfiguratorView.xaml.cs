@@ -1,3 +1,4 @@
+using Plugin.PelnoLor.App.Helpers.Config;
 using Plugin.PelnoLor.App.Wpf.ViewModels.Config;
 using Resto.Front.Api.UI;
 
@@ -11,6 +12,12 @@ namespace Plugin.PelnoLor.App.Wpf.Views.Config
             Bind(viewModel);
         }
 
-        internal static KioskConfiguratorView Generator() => new KioskConfiguratorView(new KioskConfiguratorViewModel());
+        internal static KioskConfiguratorView Generator(PelnoLorConfig config)
+        {
+            var viewModel = new KioskConfiguratorViewModel();
+            viewModel.Model.Config = config;
+            viewModel.Model.CreateCode(null);
+            return new KioskConfiguratorView(viewModel);
+        }
     }
 }

@@ -10,15 +10,13 @@ using Splat;
 namespace Plugin.PelnoLor.App.Wpf.Views.Config
 {
     /// <summary>
-    /// The MTS Premium settings; the input hides once they are saved and the window makes way for the on-screen
-    /// keyboard, both bound through ReactiveUI with the MTS converters.
+    /// The MTS Premium settings; the input hides once they are saved, bound through ReactiveUI with the MTS converter.
     /// </summary>
     public partial class MtsPremiumConfiguratorView : PluginWindow, IViewFor<MtsPremiumConfiguratorViewModel>
     {
         static MtsPremiumConfiguratorView()
         {
             Locator.CurrentMutable.RegisterConstant(new TrueToHiddenConverter(), typeof(IBindingTypeConverter));
-            Locator.CurrentMutable.RegisterConstant(new TrueToMinimizedConverter(), typeof(IBindingTypeConverter));
         }
 
         private readonly CompositeDisposable _bindings = new CompositeDisposable();
@@ -29,7 +27,6 @@ namespace Plugin.PelnoLor.App.Wpf.Views.Config
             ViewModel = viewModel;
             Bind(viewModel);
             this.OneWayBind(ViewModel, vm => vm.SuccessStage, v => v.InputPanel.Visibility).DisposeWith(_bindings);
-            this.OneWayBind(ViewModel, vm => vm.Model.IsInputting, v => v.WindowState).DisposeWith(_bindings);
             Closed += (_, __) => _bindings.Dispose();
         }
 
