@@ -2,8 +2,8 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using Clients.PelnoLor.Clients;
-using Clients.PelnoLor.Interfaces;
 using LazyCache;
+using Plugin.PelnoLor.App.Helpers.Config;
 using Serilog;
 using Stubs.Services;
 using TerminalMonitoring.Sdk.Services;
@@ -13,20 +13,12 @@ namespace Program.Tests
     /// <summary>stubs/Services started in-process with one department, and the PelnoLor clients pointed at it.</summary>
     public sealed class PelnoLorStand : IDisposable
     {
-        public class Config : IPelnoLorConfig
-        {
-            public string Server { get; set; }
-            public string StoreDepartmentId { get; set; } = "1";
-            public string StoreDepartmentKey { get; set; } = "key";
-            public string PinCode { get; set; } = "1234";
-        }
-
         public PelnoLorStand()
         {
             Server = new StubServer(FreePort());
             Server.PelnoLor.AddDepartment("1", "key", "1234", "Main street");
             Server.Start();
-            Settings = new Config { Server = Server.BaseUrl };
+            Settings = new PelnoLorConfig { Server = Server.BaseUrl, StoreDepartmentId = "1", StoreDepartmentKey = "key", PinCode = "1234" };
             var processing = new RequestItemProcessingService(Log.Logger);
             var cache = new CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions())));
             Login = new LoginClient(() => Settings, Log.Logger, processing, cache);
@@ -38,7 +30,7 @@ namespace Program.Tests
         }
 
         public StubServer Server { get; }
-        public Config Settings { get; }
+        public PelnoLorConfig Settings { get; }
         public LoginClient Login { get; }
         public UserClient Users { get; }
         public PurchaseClient Purchases { get; }

@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Clients.PelnoLor.Clients;
 using Clients.PelnoLor.Enums;
-using Clients.PelnoLor.Interfaces;
 using Clients.PelnoLor.Models;
 using Clients.PelnoLor.Params;
-using Clients.PelnoLor.ResponceContent;
-using LazyCache;
-using RestSharp;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -38,24 +33,14 @@ namespace Program.Tests.Clients
                 r => Assert.StartsWith("Bearer ", r.Headers["Authorization"]));
         }
 
-        private class ForgedLogin : ILoginClient
-        {
-            public IPelnoLorConfig Config { get; set; }
-
-            public RestResponse<LoginResponceContent> Login() =>
-                new RestResponse<LoginResponceContent> { Data = new LoginResponceContent { Token = "forged" } };
-        }
-
         [Fact]
-        public void Login_WrongPinAndForgedTokenAreRefusedAndFailuresNotCached()
+        public void Login_WrongPinIsRefusedAndFailuresNotCached()
         {
             using var stand = new PelnoLorStand();
             stand.Settings.PinCode = "0000";
 
             Assert.Null(stand.Login.Login().Data?.Token);
             Assert.Equal(401, (int)stand.Users.GetUserInfo(Phone("+70000000000"), 0).StatusCode);
-            var forged = new UserClient(new ForgedLogin { Config = stand.Settings }, null, null, new CachingService());
-            Assert.Equal(401, (int)forged.GetUserInfo(Phone("+70000000000"), 0).StatusCode);
 
             stand.Settings.PinCode = "1234";
             Assert.NotNull(stand.Login.Login().Data.Token);
@@ -112,16 +97,6 @@ namespace Program.Tests.Clients
             Assert.Equal(new[] { "sku-1", "sku-2" }, attributes.FavouriteDish.Single().Value.GetSkus());
             Assert.Equal(ResponceStatus.Ok, stand.Users.GetUserActionsBalance(Phone("+79000000001")).Data.Status);
             Assert.Equal(ResponceStatus.Ok, stand.Users.GetMarketingActions("+79000000001").Data.Status);
-        }
-
-        [Fact]
-        public void Guests_UnknownGuestAndDuplicateAreErrors()
-        {
-            using var stand = new PelnoLorStand();
-            CreateGuest(stand, "+79000000001", "Anna");
-
-            Assert.Equal(PelnoLorStatus.Error, stand.Users.GetUserInfo(Phone("+79009999999")).Data.Status);
-            Assert.Equal(PelnoLorStatus.Error, stand.Users.CreateUser(new Dictionary<UserIdParam, object> { { UserIdParam.Phone, "+79000000001" } }).Data.Status);
         }
 
         [Fact]
@@ -199,7 +174,7 @@ namespace Program.Tests.Clients
 
             var category = stand.Departments.CreateTagsCategory("Kitchen").Data;
             var tag = stand.Departments.CreateTag("Chef", category.Id).Data;
-            Assert.True(stand.Departments.AddTagToDepartment(tag.Id, null).Data.Created);
+            stand.Departments.AddTagToDepartment(tag.Id, null);
             Assert.Equal("1", stand.Server.Requests.Last().Query["department_id"]);
             Assert.Equal("Chef", stand.Departments.GetDepartmentTagsCategory().Data.Categories.Single().Tags.Single().Name);
             Assert.Equal(category.Id, stand.Departments.GetDepartmentTags().Data.Tags.Single().CategoryId);

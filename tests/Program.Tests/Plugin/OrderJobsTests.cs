@@ -144,33 +144,24 @@ namespace Program.Tests.Plugin
         }
 
         [Fact]
-        public void Delivery_GuestNameOnLastKitchenItemAndAttributesWhenClosed()
+        public void Delivery_GuestNameOnLastKitchenItemAndAttributesWhenClosedAndClientWithoutPhoneLeftAlone()
         {
             using var stand = new PluginStand();
             stand.Server.PelnoLor.Users.Add(new PelnoLorApi.User { Id = "7", Phone = "79000000001", FirstName = "Anna" });
             var client = new Client();
             client.Phones.Add(new Phone { Value = "+79000000001" });
 
+            var withoutPhone = stand.Front.AddDeliveryOrder(new Client(), ("Soup", 150, 1));
             var delivery = stand.Front.AddDeliveryOrder(client, ("Soup", 150, 1), ("Pizza", 500, 1));
 
             PluginStand.WaitFor(() => delivery.Items.Last().Comment?.Comment == "Anna");
             Assert.Null(delivery.Items.First().Comment);
+            Assert.Null(withoutPhone.Items.Single().Comment);
+            Assert.Single(stand.Server.Requests, r => r.Path == "api/v2/users/info");
             stand.Front.CloseOrder(delivery, stand.Cash);
             PluginStand.WaitFor(() => delivery.ExternalData.TryGetValue("PelnoLorAttributes", out var json)
                                       && (string)JObject.Parse(json)["delivery_type"] == "delivery" && JObject.Parse(json)["close_sate_time"].Type == JTokenType.Date);
             Assert.Empty(stand.Server.PelnoLor.Purchases);
-        }
-
-        [Fact]
-        public void Delivery_ClientWithoutPhoneIsLeftAlone()
-        {
-            using var stand = new PluginStand();
-
-            var delivery = stand.Front.AddDeliveryOrder(new Client(), ("Soup", 150, 1));
-
-            System.Threading.Thread.Sleep(1500);
-            Assert.Null(delivery.Items.Single().Comment);
-            Assert.DoesNotContain(stand.Server.Requests, r => r.Path == "api/v2/users/info");
         }
 
         [Fact]

@@ -1,23 +1,25 @@
 using System;
 using System.Collections.Generic;
-using Clients.General.HttpClient.Interfaces;
-using LazyCache;
 using Ninject;
+using Ninject.Modules;
+using Plugin.PelnoLor.App;
+using Program.Tests.Plugin;
 using Resto.Front.Api.InMemory;
 using Stubs.Services;
-using ZallaTix.Sdk.Data;
 using ZallaTix.Sdk.DependencyInjection.Ninject;
 using ZallaTix.Sdk.Events;
 using ZallaTix.Sdk.Exceptions;
 using ZallaTix.Sdk.Interfaces;
-using ZallaTix.Sdk.Models;
 using ZallaTix.Sdk.Models.Events;
 using ZallaTix.Sdk.Processors;
-using ZallaTix.Sdk.Services;
 
 namespace Program.Tests.QuickPay
 {
-    /// <summary>The QuickPay payment system joined over the in-memory iikoFront and stubs/Services.</summary>
+    /// <summary>
+    /// The QuickPay payment system as the plugin joins it, the plugin started as <see cref="PluginStand"/> starts it.
+    /// QuickPay gets a stand-in server of its own, which the plugin's background work does not reach. Where a path needs a
+    /// QuickPay window, which is WPF, the plugin's bindings take the cashier's side of the windows.
+    /// </summary>
     public sealed class QuickPayStand : IDisposable
     {
         /// <summary>The cashier's side of the QuickPay windows, which are WPF and don't run here.</summary>
@@ -36,32 +38,38 @@ namespace Program.Tests.QuickPay
             }
         }
 
-        private readonly IDisposable _subscription;
-
-        public QuickPayStand()
+        private sealed class WindowsModule : NinjectModule
         {
-            Log = new LogCapture();
+            private readonly IYPayViewService _windows;
+
+            public WindowsModule(IYPayViewService windows) => _windows = windows;
+
+            public override void Load() => Bind<IYPayViewService>().ToConstant(_windows);
+        }
+
+        private readonly IDisposable _subscription;
+        private readonly IKernel _windowsKernel;
+
+        public QuickPayStand(bool windows = false)
+        {
             Server = new StubServer(PelnoLorStand.FreePort());
             Server.Start();
-            Front = new InMemoryFront();
-            Resto.Front.Api.PluginContext.Operations = Front;
-            PaymentType = Front.AddPaymentType("ZallaTix", PriroTiaPaymentProcessor.Key);
-            Kernel = new StandardKernel(new NinjectHttpClientModule());
-            Client = new YPayClient(new PriroTiaConfiguration { Server = Server.BaseUrl, AuthorizationToken = "merchant" },
-                Kernel.Get<IGenericHttpClient.Factory>(), Log.Logger);
-            Service = new PriroTiaService(Log.Logger, new ExternalDataService(Front, Front.Cashier), Front, new CachingService(new LazyCache.Providers.MemoryCacheProvider(new Microsoft.Extensions.Caching.Memory.MemoryCache(new Microsoft.Extensions.Caching.Memory.MemoryCacheOptions()))), View, Front.Cashier);
-            Processor = new PriroTiaPaymentProcessor(Log.Logger, Client, View, new TransformerProcessor(), Service, Service);
+            Plugin = new PluginStand(settings => settings["quickpay_server"] = Server.BaseUrl);
+            if (windows)
+                _windowsKernel = new StandardKernel(new NinjectHttpClientModule(), new PluginModule(Plugin.ConfigFolder), new WindowsModule(View));
+            Kernel = _windowsKernel ?? PluginContext.Kernel;
+            Service = Kernel.Get<IYPayService>();
+            Processor = Kernel.Get<PriroTiaPaymentProcessor>();
             _subscription = RxZallaTixEvents.QuickPayFailedPaymentEvents.Subscribe(FailedPayments.Add);
         }
 
-        public LogCapture Log { get; }
+        public PluginStand Plugin { get; }
         public StubServer Server { get; }
-        public InMemoryFront Front { get; }
-        public PaymentType PaymentType { get; }
-        public StandardKernel Kernel { get; }
-        public YPayClient Client { get; }
+        public InMemoryFront Front => Plugin.Front;
+        public PaymentType PaymentType => Plugin.QuickPay;
+        public IKernel Kernel { get; }
         public Windows View { get; } = new Windows();
-        public PriroTiaService Service { get; }
+        public IYPayService Service { get; }
         public PriroTiaPaymentProcessor Processor { get; }
         public List<YandexQuickPayFailedPaymentEvent> FailedPayments { get; } = new List<YandexQuickPayFailedPaymentEvent>();
 
@@ -77,10 +85,9 @@ namespace Program.Tests.QuickPay
         public void Dispose()
         {
             _subscription.Dispose();
-            Client.Dispose();
-            Kernel.Dispose();
+            _windowsKernel?.Dispose();
+            Plugin.Dispose();
             Server.Dispose();
-            Log.Dispose();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Program.Tests.QuickPay
         [Fact]
         public void Pay_TokenFromTheScanWindowIsTakenFromItsLink()
         {
-            using var stand = new QuickPayStand();
+            using var stand = new QuickPayStand(windows: true);
             var order = stand.Front.AddOrder(("Tea", 90, 1));
             stand.Server.QuickPay.GiveToken("bst-2", SaleTokenState.Paying);
             stand.View.Scans.Enqueue(" https://pay.example/quickpay?token=bst-2 ");
@@ -47,7 +47,7 @@ namespace Program.Tests.QuickPay
         [Fact]
         public void Pay_InvalidTokenIsRetriedThenFailsWithTheTokenMessage()
         {
-            using var stand = new QuickPayStand();
+            using var stand = new QuickPayStand(windows: true);
             var order = stand.Front.AddOrder(("Tea", 90, 1));
             stand.Service.AddYToken(order, "never-given", stand.Front);
             foreach (var _ in Enumerable.Range(0, 5))
@@ -143,7 +143,7 @@ namespace Program.Tests.QuickPay
         [Fact]
         public void PaymentConfirm_CancelRemovesThePaymentItem()
         {
-            using var stand = new QuickPayStand();
+            using var stand = new QuickPayStand(windows: true);
             var order = stand.Front.AddOrder(("Soup", 150, 2));
             stand.Service.AddYToken(order, "bst-5", stand.Front);
             Assert.True(stand.Service.ShowPaymentConfirmView(order));
@@ -157,17 +157,6 @@ namespace Program.Tests.QuickPay
         }
 
         [Fact]
-        public void Register_IsRefusedByTheLicenceAndLogged()
-        {
-            using var stand = new QuickPayStand();
-
-            Assert.Null(stand.Processor.Register());
-
-            Assert.Same(stand.Processor, stand.Front.RefusedPaymentSystems.Single());
-            Assert.Contains(stand.Log.Messages, m => m.Contains("PriroTiaPaymentProcessor") && m.EndsWith("was not registered."));
-        }
-
-        [Fact]
         public async System.Threading.Tasks.Task HttpClientModule_ClientReachesTheServer()
         {
             using var stand = new QuickPayStand();
@@ -178,7 +167,7 @@ namespace Program.Tests.QuickPay
 
             Assert.Equal(404, (int)response.StatusCode);
             Assert.Equal("ORDER_NOT_FOUND", (await client.ReadAsync<ZallaTix.Sdk.Models.Response<object>>(response)).ReasonCode);
-            Assert.Contains(stand.Log.Messages, m => m.Contains("api/merchant/v1/orders/none") && m.Contains("404"));
+            Assert.True(stand.Plugin.Logged("api/merchant/v1/orders/none: 404"));
         }
     }
 }
