@@ -29,32 +29,4 @@ namespace Atol.Connector.App.Endpoints.Fiscalization.Advance.Models
         [JsonProperty("vat_groups")]
         public List<VatGroup> VatGroups { get; set; }
     }
-
-    public class FiscalizationOrder
-    {
-        [JsonProperty("number")]
-        public string Number { get; set; }
-
-        [JsonProperty("date")]
-        public DateTime Date { get; set; }
-    }
-
-    public class FiscalizationCustomer
-    {
-        [JsonProperty("email")]
-        public string Email { get; set; }
-    }
-
-    /// <summary>The sum of the items with one VAT rate, and its VAT.</summary>
-    public class VatGroup
-    {
-        [JsonProperty("vat_percent")]
-        public int? VatPercent { get; set; }
-
-        [JsonProperty("amount")]
-        public decimal Amount { get; set; }
-
-        [JsonProperty("vat_sum")]
-        public decimal VatSum { get; set; }
-    }
 }

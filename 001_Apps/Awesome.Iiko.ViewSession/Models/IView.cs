@@ -12,12 +12,4 @@ namespace Awesome.Iiko.ViewSession.Models
 
         void Close();
     }
-
-    /// <summary>The thread of a window.</summary>
-    public interface IViewDispatcher
-    {
-        bool CheckAccess();
-
-        void Invoke(Action action);
-    }
 }

@@ -7,13 +7,6 @@ using Serilog;
 
 namespace Clients.AtolConnector.Clients
 {
-    public interface IAtolConnectorClient
-    {
-        RestResponse CreateFiscalization(FiscaliztionAdvance fiscalization);
-
-        RestResponse RefundFiscalization(FiscaliztionAdvanceRefund refund);
-    }
-
     /// <summary>
     /// The Atol connector, which prints fiscal receipts: 202 takes a receipt, 409 says it has it already.
     /// </summary>

@@ -7,12 +7,4 @@ namespace ZallaTix.Sdk.Enums
         REFUND,
         VOID
     }
-
-    /// <summary>The status of one QuickPay operation.</summary>
-    public enum Status
-    {
-        PENDING,
-        SUCCESS,
-        FAIL
-    }
 }

@@ -13,10 +13,4 @@ namespace ZallaTix.Sdk.ViewModels
             set => this.RaiseAndSetIfChanged(ref _scannedText, value);
         }
     }
-
-    /// <summary>The window that asks the cashier to confirm the QuickPay payment.</summary>
-    public class PaymentConfirmViewModel : ReactiveObject
-    {
-        public string Message => "Гость оплачивает заказ через ZallaTix. Добавить оплату?";
-    }
 }

@@ -8,16 +8,4 @@ namespace Clients.PelnoLor.Params
         [EnumMember(Value = "user_phone")] UserPhone,
         [EnumMember(Value = "identificator")] Barcode
     }
-
-    public enum FromUserParam
-    {
-        [EnumMember(Value = "from_user_id")] UserId,
-        [EnumMember(Value = "from_user_phone")] Phone
-    }
-
-    public enum ToUserParam
-    {
-        [EnumMember(Value = "to_user_id")] UserId,
-        [EnumMember(Value = "to_user_phone")] Phone
-    }
 }

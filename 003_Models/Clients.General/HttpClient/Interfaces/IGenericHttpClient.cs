@@ -17,16 +17,4 @@ namespace Clients.General.HttpClient.Interfaces
 
         Task<T> ReadAsync<T>(HttpResponseMessage response);
     }
-
-    public interface IGenericHttpClientFactory
-    {
-        IGenericHttpClient Create(HttpClientOptions options);
-    }
-
-    public interface ISerializeService
-    {
-        string Serialize(object value);
-
-        T Deserialize<T>(string json);
-    }
 }

@@ -57,18 +57,4 @@ namespace Plugin.PelnoLor.App.Helpers.Config
             }
         }
     }
-
-    public class PluginConfigLoader : ConfigLoader<PluginConfig>
-    {
-        public PluginConfigLoader(string folder) : base(folder, "PluginConfig.json")
-        {
-        }
-    }
-
-    public class PelnoLorConfigLoader : ConfigLoader<PelnoLorConfig>
-    {
-        public PelnoLorConfigLoader(string folder) : base(folder, "PelnoLorConfig.json")
-        {
-        }
-    }
 }

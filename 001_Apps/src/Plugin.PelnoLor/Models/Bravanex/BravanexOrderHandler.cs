@@ -36,19 +36,4 @@ namespace Plugin.PelnoLor.App.Models.Bravanex
         [JsonProperty("guest_balance")]
         public decimal? GuestBalance { get; set; }
     }
-
-    public class BravanexOrderItem
-    {
-        [JsonProperty("name")]
-        public string Name { get; set; }
-
-        [JsonProperty("amount")]
-        public decimal Amount { get; set; }
-
-        [JsonProperty("price")]
-        public decimal Price { get; set; }
-
-        [JsonProperty("sum")]
-        public decimal Sum { get; set; }
-    }
 }

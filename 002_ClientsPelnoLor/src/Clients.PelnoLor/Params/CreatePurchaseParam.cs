@@ -11,11 +11,4 @@ namespace Clients.PelnoLor.Params
         [EnumMember(Value = "promocodes")] Promocodes,
         [EnumMember(Value = "attributes")] Attributes
     }
-
-    public enum CalcParam
-    {
-        [EnumMember(Value = "items")] Items,
-        [EnumMember(Value = "promocodes")] Promocodes,
-        [EnumMember(Value = "premium_client_id")] Premium
-    }
 }

@@ -6,11 +6,4 @@ namespace Plugin.PelnoLor.App.Wpf.Enums
         Default,
         OrderGuestInfo
     }
-
-    /// <summary>What a successful promocode window tells.</summary>
-    public enum PromocodeAction
-    {
-        Default,
-        MtsPremium
-    }
 }

@@ -2,11 +2,6 @@ using System.Runtime.Serialization;
 
 namespace Clients.PelnoLor.Params
 {
-    public enum CreateUserParam
-    {
-        [EnumMember(Value = "name")] FirstName
-    }
-
     public enum UpdateUserParam
     {
         [EnumMember(Value = "name")] FirstName,

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using Clients.PelnoLor.Enums;
+using Clients.PelnoLor.Interfaces;
+using Clients.PelnoLor.Models;
+using Clients.PelnoLor.Params;
+using Ninject;
+using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
+using Plugin.PelnoLor.App.Helpers;
+using Plugin.PelnoLor.App.Models;
+using Plugin.PelnoLor.App.Wpf.Base;
+using Plugin.PelnoLor.App.Wpf.Enums;
+using Plugin.PelnoLor.App.Wpf.Views;
+using Resto.Front.Api;
+using Resto.Front.Api.UI;
+
+namespace Plugin.PelnoLor.App.Wpf.Models
+{
+    /// <summary>A new guest registered by phone, confirmed with the SMS code that PelnoLor sends, then profiled.</summary>
+    internal sealed class GuestRegistrationModel : NewGuestModel
+    {
+        private string _code;
+        private string _sentCode;
+
+        public GuestRegistrationModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
+            : base(orderId, viewManager, onError, operationService)
+        {
+        }
+
+        public string Code
+        {
+            get => _code;
+            set => SetInput(ref _code, value, nameof(Code));
+        }
+
+        public void SendCode() => RunLoadingOperation(() =>
+        {
+            _sentCode = PluginContext.Kernel.Get<ISenderClient>().SendSmsCode(Phone).Data?.SmsCode;
+            if (_sentCode == null)
+                OperationService.AddErrorMessage($"Не удалось отправить SMS-код на номер {Phone}");
+            else
+                ViewModel.Window.Dispatcher.Invoke(() => NotificationPopupView.Generator($"SMS-код отправлен на номер {Phone}").ShowDialog());
+        });
+
+        public void Register() => RunLoadingOperation(() =>
+        {
+            if (_sentCode == null || Code != _sentCode)
+            {
+                OperationService.AddErrorMessage("Неверный SMS-код");
+                return;
+            }
+
+            var phone = Phone;
+            if (CreateGuest(new Dictionary<UserIdParam, object> { { UserIdParam.Phone, phone } }) != null)
+                PluginContext.ViewSession.ShowView(() => GuestProfileView.Generator(phone, OrderId, ViewManager, OnError, OperationService));
+        });
+    }
+}

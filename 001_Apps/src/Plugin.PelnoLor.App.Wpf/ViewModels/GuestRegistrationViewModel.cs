@@ -1,0 +1,21 @@
+using System;
+using Plugin.PelnoLor.App.Wpf.Base;
+using Plugin.PelnoLor.App.Wpf.Interfaces;
+using Plugin.PelnoLor.App.Wpf.Models;
+
+namespace Plugin.PelnoLor.App.Wpf.ViewModels
+{
+    internal sealed class GuestRegistrationViewModel : BaseViewModel
+    {
+        public GuestRegistrationViewModel(GuestRegistrationModel model)
+        {
+            base.Model = model;
+        }
+
+        public new GuestRegistrationModel Model => base.Model as GuestRegistrationModel;
+
+        public RelayCommand SendCodeCommand => new RelayCommand(_ => Model.SendCode(), _ => Model.Phone?.Length > 9);
+        public RelayCommand RegisterCommand => new RelayCommand(_ => Model.Register(), _ => !string.IsNullOrWhiteSpace(Model.Code));
+        public RelayCommand BackCommand => new RelayCommand(Model.GoToBackPopUp);
+    }
+}

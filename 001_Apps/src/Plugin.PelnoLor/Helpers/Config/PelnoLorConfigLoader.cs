@@ -1,0 +1,14 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using Serilog;
+
+namespace Plugin.PelnoLor.App.Helpers.Config
+{
+    public class PelnoLorConfigLoader : ConfigLoader<PelnoLorConfig>
+    {
+        public PelnoLorConfigLoader(string folder) : base(folder, "PelnoLorConfig.json")
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.ObjectModel;
+using Newtonsoft.Json;
+
+namespace Clients.PelnoLor.Models
+{
+    public class PurchaseCartTextBlock
+    {
+        [JsonProperty("title")]
+        public string Title { get; set; }
+
+        [JsonProperty("text")]
+        public string Text { get; set; }
+    }
+}

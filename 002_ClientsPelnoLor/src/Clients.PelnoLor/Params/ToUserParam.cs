@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+
+namespace Clients.PelnoLor.Params
+{
+    public enum ToUserParam
+    {
+        [EnumMember(Value = "to_user_id")] UserId,
+        [EnumMember(Value = "to_user_phone")] Phone
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Threading;
+using Resto.Front.Api;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
+using ZallaTix.Sdk.Models;
+
+namespace ZallaTix.Sdk.Interfaces
+{
+    /// <summary>The QuickPay windows; each throws CancellationOperationException when the cashier cancels.</summary>
+    public interface IYPayViewService
+    {
+        /// <summary>Asks the cashier to scan the guest's QuickPay code and returns what was scanned.</summary>
+        string ShowScanRequestHandlingView();
+
+        /// <summary>Asks the cashier to confirm the QuickPay payment.</summary>
+        void ShowPaymentConfirmView();
+    }
+}
