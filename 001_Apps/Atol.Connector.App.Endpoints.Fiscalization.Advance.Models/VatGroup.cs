@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace Atol.Connector.App.Endpoints.Fiscalization.Advance.Models

@@ -1,5 +1,3 @@
-using System;
-
 namespace Awesome.Iiko.ViewSession.Models
 {
     /// <summary>

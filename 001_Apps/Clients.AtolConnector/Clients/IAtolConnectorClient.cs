@@ -1,9 +1,6 @@
-using System;
 using Atol.Connector.App.Endpoints.Fiscalization.Advance.Models;
 using Clients.AtolConnector.Models;
 using RestSharp;
-using RestSharp.Serializers.NewtonsoftJson;
-using Serilog;
 
 namespace Clients.AtolConnector.Clients
 {

@@ -1,6 +1,3 @@
-using System;
-using Newtonsoft.Json;
-
 namespace Clients.AtolConnector.Models
 {
     /// <summary>One item of an order as it is fiscalized: its sum, the discount on it, and what is paid.</summary>

@@ -1,8 +1,4 @@
-using System;
 using System.Threading;
-using Resto.Front.Api;
-using Resto.Front.Api.Data.Orders;
-using Resto.Front.Api.UI;
 using ZallaTix.Sdk.Models;
 
 namespace ZallaTix.Sdk.Interfaces

@@ -1,15 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Clients.PelnoLor.Enums;
 using Clients.PelnoLor.Interfaces;
-using Clients.PelnoLor.Models;
 using Clients.PelnoLor.Params;
-using Ninject;
-using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
-using Plugin.PelnoLor.App.Helpers;
-using Plugin.PelnoLor.App.Models;
-using Plugin.PelnoLor.App.Wpf.Base;
-using Plugin.PelnoLor.App.Wpf.Enums;
 using Plugin.PelnoLor.App.Wpf.Views;
 using Resto.Front.Api;
 using Resto.Front.Api.UI;

@@ -1,4 +1,3 @@
-using System;
 using Plugin.PelnoLor.App.Wpf.Base;
 using Plugin.PelnoLor.App.Wpf.Interfaces;
 using Plugin.PelnoLor.App.Wpf.Models;

@@ -1,6 +1,4 @@
-using System;
 using Plugin.PelnoLor.App.Wpf.Base;
-using Plugin.PelnoLor.App.Wpf.Interfaces;
 using Plugin.PelnoLor.App.Wpf.Models;
 
 namespace Plugin.PelnoLor.App.Wpf.ViewModels

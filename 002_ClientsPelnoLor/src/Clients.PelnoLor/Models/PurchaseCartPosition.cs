@@ -1,4 +1,3 @@
-using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 
 namespace Clients.PelnoLor.Models

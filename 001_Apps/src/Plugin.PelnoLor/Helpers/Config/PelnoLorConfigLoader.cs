@@ -1,8 +1,3 @@
-using System;
-using System.IO;
-using Newtonsoft.Json;
-using Serilog;
-
 namespace Plugin.PelnoLor.App.Helpers.Config
 {
     public class PelnoLorConfigLoader : ConfigLoader<PelnoLorConfig>
