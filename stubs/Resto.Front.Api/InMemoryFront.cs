@@ -200,22 +200,18 @@ namespace Resto.Front.Api.InMemory
             return PermissionUser;
         }
 
-        /// <summary>How yes/no popups are answered.</summary>
-        public bool YesNoAnswer { get; set; }
-
+        /// <summary>The cashier answers no.</summary>
         public bool ShowYesNoPopup(string title, string message)
         {
             Shown.Add($"{title}: {message}");
-            return YesNoAnswer;
+            return false;
         }
 
-        /// <summary>What the cashier types on the keyboard; null cancels it.</summary>
-        public string KeyboardAnswer { get; set; }
-
+        /// <summary>The cashier cancels the keyboard.</summary>
         public string ShowKeyboard(string title, string initialText, int maxTextLength)
         {
             Shown.Add(title);
-            return KeyboardAnswer;
+            return null;
         }
     }
 

@@ -4,7 +4,6 @@ namespace Clients.PelnoLor.Params
 {
     public enum FromUserParam
     {
-        [EnumMember(Value = "from_user_id")] UserId,
         [EnumMember(Value = "from_user_phone")] Phone
     }
 }

@@ -4,7 +4,6 @@ namespace Clients.PelnoLor.Params
 {
     public enum ToUserParam
     {
-        [EnumMember(Value = "to_user_id")] UserId,
         [EnumMember(Value = "to_user_phone")] Phone
     }
 }
