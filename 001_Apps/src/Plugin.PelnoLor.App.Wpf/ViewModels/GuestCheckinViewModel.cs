@@ -1,6 +1,7 @@
 using Plugin.PelnoLor.App.Wpf.Base;
 using Plugin.PelnoLor.App.Wpf.Interfaces;
 using Plugin.PelnoLor.App.Wpf.Models;
+using Plugin.PelnoLor.App.Validators;
 
 namespace Plugin.PelnoLor.App.Wpf.ViewModels
 {
@@ -11,7 +12,7 @@ namespace Plugin.PelnoLor.App.Wpf.ViewModels
         {
             base.Model = model;
             GoToUserInfoCommand = new RelayCommand(_ => Model.GoToUserInfo(),
-                _ => !string.IsNullOrWhiteSpace(Model.CardNumber) || Model.Phone?.Length > 9);
+                _ => !string.IsNullOrWhiteSpace(Model.CardNumber) || new PhoneValidator().Validate(Model.Phone).IsValid);
         }
 
         public new GuestCheckinModel Model => base.Model as GuestCheckinModel;

@@ -1,5 +1,6 @@
 using Plugin.PelnoLor.App.Wpf.Base;
 using Plugin.PelnoLor.App.Wpf.Models;
+using Plugin.PelnoLor.App.Validators;
 
 namespace Plugin.PelnoLor.App.Wpf.ViewModels
 {
@@ -12,7 +13,7 @@ namespace Plugin.PelnoLor.App.Wpf.ViewModels
 
         public new GuestRegistrationModel Model => base.Model as GuestRegistrationModel;
 
-        public RelayCommand SendCodeCommand => new RelayCommand(_ => Model.SendCode(), _ => Model.Phone?.Length > 9);
+        public RelayCommand SendCodeCommand => new RelayCommand(_ => Model.SendCode(), _ => new PhoneValidator().Validate(Model.Phone).IsValid);
         public RelayCommand RegisterCommand => new RelayCommand(_ => Model.Register(), _ => !string.IsNullOrWhiteSpace(Model.Code));
         public RelayCommand BackCommand => new RelayCommand(Model.GoToBackPopUp);
     }

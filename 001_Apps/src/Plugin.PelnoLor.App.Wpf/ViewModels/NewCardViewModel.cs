@@ -1,5 +1,6 @@
 using Plugin.PelnoLor.App.Wpf.Base;
 using Plugin.PelnoLor.App.Wpf.Models;
+using Plugin.PelnoLor.App.Validators;
 
 namespace Plugin.PelnoLor.App.Wpf.ViewModels
 {
@@ -12,7 +13,7 @@ namespace Plugin.PelnoLor.App.Wpf.ViewModels
 
         public new NewCardModel Model => base.Model as NewCardModel;
 
-        public RelayCommand IssueCommand => new RelayCommand(_ => Model.Issue(), _ => Model.Phone?.Length > 9 && Model.CardNumber?.Length == 10);
+        public RelayCommand IssueCommand => new RelayCommand(_ => Model.Issue(), _ => new PhoneValidator().Validate(Model.Phone).IsValid && new CardNumberValidator().Validate(Model.CardNumber).IsValid);
         public RelayCommand BackCommand => new RelayCommand(Model.GoToBackPopUp);
     }
 }

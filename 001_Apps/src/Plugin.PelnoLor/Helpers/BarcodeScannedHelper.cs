@@ -85,7 +85,8 @@ namespace Plugin.PelnoLor.App.Helpers
         public static bool OnCardCheckInScanned(string card, IOrder order, IOperationService operationService, IViewManager viewManager) =>
             CheckIn(new KeyValuePair<UserIdParam, object>(UserIdParam.Barcode, card), card, order, operationService, viewManager);
 
-        private static bool CheckIn(KeyValuePair<UserIdParam, object> userId, string barcode, IOrder order, IOperationService operationService, IViewManager viewManager)
+        /// <summary>Checks the guest of the id in to the order and shows the guest's information; false where PelnoLor has no such guest.</summary>
+        internal static bool CheckIn(KeyValuePair<UserIdParam, object> userId, string barcode, IOrder order, IOperationService operationService, IViewManager viewManager)
         {
             var userData = PluginContext.UserClient.GetUserInfo(userId, 0).Data;
             if (userData == null || userData.Status != PelnoLorStatus.Ok)

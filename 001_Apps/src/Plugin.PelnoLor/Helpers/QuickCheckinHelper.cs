@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Clients.PelnoLor.Enums;
 using Clients.PelnoLor.Params;
 using Newtonsoft.Json.Linq;
-using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
-using Plugin.PelnoLor.App.Models;
-using Plugin.PelnoLor.App.Wpf.Views;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.UI;
@@ -46,23 +42,16 @@ namespace Plugin.PelnoLor.App.Helpers
         {
             try
             {
-                var userData = PluginContext.UserClient.GetUserInfo(GetUserId(code), 0).Data;
-                if (userData == null || userData.Status != PelnoLorStatus.Ok)
-                {
-                    operationService.AddErrorMessage("Гость не найден по коду быстрого чекина");
-                    return false;
-                }
-
-                order.SetCheckInByHand(false, operationService).SetCheckinData(CheckinData.Parse(userData), operationService, code);
+                if (BarcodeScannedHelper.CheckIn(GetUserId(code), code, order, operationService, viewManager))
+                    return true;
+                operationService.AddErrorMessage("Гость не найден по коду быстрого чекина");
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "Quick check-in failed: {ErrorMessage}", ex.Message);
-                return false;
             }
 
-            PluginContext.ViewSession.ShowView(() => OrderGuestInfoView.Generator(order.Id, viewManager, _ => { }, operationService));
-            return true;
+            return false;
         }
     }
 }
