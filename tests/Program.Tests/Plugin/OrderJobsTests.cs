@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Plugin.PelnoLor.App;
 using Plugin.PelnoLor.App.Extensions.Order.PelnoLor;
 using Plugin.PelnoLor.App.Models;
+using Program.Tests.QuickPay;
 using Resto.Front.Api.InMemory;
 using Stubs.Services;
 using Xunit;
@@ -106,29 +106,21 @@ namespace Program.Tests.Plugin
             Assert.True(stand.Logged("deleted from PelnoLor"));
         }
 
-        private static void FailQuickPayPayment(PluginStand stand, Order order, string token)
-        {
-            stand.Server.QuickPay.GiveToken(token);
-            PluginContext.PriroTiaService.AddYToken(order, token, stand.Front);
-
-            Assert.ThrowsAny<Exception>(() => PluginContext.Kernel.Get<PriroTiaPaymentProcessor>().Pay(150, order,
-                new PaymentItem { Type = stand.QuickPay, Sum = 150 }, Guid.NewGuid(), null, stand.Front.Cashier, stand.Front, null, stand.Front.ViewManager, null));
-        }
-
         [Fact]
         public void FailedQuickPayPayment_TagsTheGuestAndPassesAnOrderWithoutOne()
         {
-            using var stand = new PluginStand();
-            var guestless = stand.Front.AddOrder(("Tea", 40, 1));
-            FailQuickPayPayment(stand, guestless, "bst-unpaid-1");
-            PluginStand.WaitFor(() => stand.Logged("QuickPay Failed Payment Event"));
+            using var stand = new QuickPayStand();
+            var guestless = stand.AddOrderWithToken("bst-unpaid-1", SaleTokenState.Unpaid, ("Tea", 40, 1));
+            Assert.ThrowsAny<Exception>(() => stand.Pay(guestless));
+            PluginStand.WaitFor(() => stand.Plugin.Logged("QuickPay Failed Payment Event"));
 
-            var order = stand.Front.AddOrder(("Soup", 150, 1));
-            CheckIn(stand, order, "79000000001", "Anna");
-            FailQuickPayPayment(stand, order, "bst-unpaid-2");
+            var order = stand.AddOrderWithToken("bst-unpaid-2", SaleTokenState.Unpaid, ("Soup", 150, 1));
+            CheckIn(stand.Plugin, order, "79000000001", "Anna");
+            Assert.ThrowsAny<Exception>(() => stand.Pay(order));
 
-            PluginStand.WaitFor(() => stand.Server.PelnoLor.FindUser("79000000001").Tags.Contains("YA.PAY.ERROR.USER_DID_NOT_START_PAYMENT"));
-            Assert.Single(stand.Server.Requests, r => r.Path.EndsWith("tags/add"));
+            var pelnoLor = stand.Plugin.Server;
+            PluginStand.WaitFor(() => pelnoLor.PelnoLor.FindUser("79000000001").Tags.Contains("YA.PAY.ERROR.USER_DID_NOT_START_PAYMENT"));
+            Assert.Single(pelnoLor.Requests, r => r.Path.EndsWith("tags/add"));
         }
 
         [Fact]

@@ -73,6 +73,15 @@ namespace Program.Tests.QuickPay
         public PriroTiaPaymentProcessor Processor { get; }
         public List<YandexQuickPayFailedPaymentEvent> FailedPayments { get; } = new List<YandexQuickPayFailedPaymentEvent>();
 
+        /// <summary>An order with a sale token that the QuickPay server knows in that state.</summary>
+        public Order AddOrderWithToken(string token, SaleTokenState state, params (string Name, decimal Price, decimal Amount)[] items)
+        {
+            var order = Front.AddOrder(items);
+            Server.QuickPay.GiveToken(token, state);
+            Service.AddYToken(order, token, Front);
+            return order;
+        }
+
         /// <summary>Pays the order's result sum as iikoFront does when the cashier adds the QuickPay payment.</summary>
         public Guid Pay(Order order)
         {

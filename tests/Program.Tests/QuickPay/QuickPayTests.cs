@@ -18,9 +18,7 @@ namespace Program.Tests.QuickPay
         public void Pay_TokenOnTheOrderPaysAndIsRemoved()
         {
             using var stand = new QuickPayStand();
-            var order = stand.Front.AddOrder(("Soup", 150, 2));
-            stand.Server.QuickPay.GiveToken("bst-1", SaleTokenState.Paying);
-            stand.Service.AddYToken(order, "bst-1", stand.Front);
+            var order = stand.AddOrderWithToken("bst-1", SaleTokenState.Paying, ("Soup", 150, 2));
 
             var transactionId = stand.Pay(order);
 
@@ -65,9 +63,7 @@ namespace Program.Tests.QuickPay
         public void Pay_ShortOfFundsIsRolledBackAndFailsWithItsMessage()
         {
             using var stand = new QuickPayStand();
-            var order = stand.Front.AddOrder(("Steak", 1200, 1));
-            stand.Server.QuickPay.GiveToken("bst-poor", SaleTokenState.ShortOfFunds);
-            stand.Service.AddYToken(order, "bst-poor", stand.Front);
+            var order = stand.AddOrderWithToken("bst-poor", SaleTokenState.ShortOfFunds, ("Steak", 1200, 1));
 
             var error = Assert.Throws<PaymentActionFailedException>(() => stand.Pay(order));
 
@@ -81,16 +77,12 @@ namespace Program.Tests.QuickPay
         public void Pay_UnpaidServerErrorAndCancelledScanFail()
         {
             using var stand = new QuickPayStand();
-            var unpaid = stand.Front.AddOrder(("Tea", 90, 1));
-            stand.Server.QuickPay.GiveToken("bst-unpaid");
-            stand.Service.AddYToken(unpaid, "bst-unpaid", stand.Front);
+            var unpaid = stand.AddOrderWithToken("bst-unpaid", SaleTokenState.Unpaid, ("Tea", 90, 1));
             Assert.Equal("Ошибка при оплате ZallaTix", Assert.Throws<PaymentActionFailedException>(() => stand.Pay(unpaid)).Message);
             Assert.DoesNotContain(stand.Server.Requests, r => r.Path.EndsWith("/rollback"));
             Assert.Equal("USER_DID_NOT_START_PAYMENT", stand.FailedPayments.Last().FailedReasonCode);
 
-            var down = stand.Front.AddOrder(("Tea", 90, 1));
-            stand.Server.QuickPay.GiveToken("bst-down", SaleTokenState.Paying);
-            stand.Service.AddYToken(down, "bst-down", stand.Front);
+            var down = stand.AddOrderWithToken("bst-down", SaleTokenState.Paying, ("Tea", 90, 1));
             stand.Server.FailNextRequests = 1;
             Assert.Equal("Ошибка при оплате ZallaTix", Assert.Throws<PaymentActionFailedException>(() => stand.Pay(down)).Message);
             Assert.Null(stand.Service.GetToken(down, stand.Front));
@@ -104,9 +96,7 @@ namespace Program.Tests.QuickPay
         public void ReturnPayment_RefundsThePaidOrder()
         {
             using var stand = new QuickPayStand();
-            var order = stand.Front.AddOrder(("Soup", 150, 2));
-            stand.Server.QuickPay.GiveToken("bst-3", SaleTokenState.Paying);
-            stand.Service.AddYToken(order, "bst-3", stand.Front);
+            var order = stand.AddOrderWithToken("bst-3", SaleTokenState.Paying, ("Soup", 150, 2));
             var transactionId = stand.Pay(order);
 
             stand.Processor.ReturnPayment(300, order.Id, stand.PaymentType.Id, transactionId, null, stand.Front.Cashier, null, stand.Front.ViewManager, null);
