@@ -300,6 +300,9 @@ namespace Resto.Front.Api.InMemory
         /// <summary>Payment systems that plugins tried to register.</summary>
         public List<IPaymentProcessor> RefusedPaymentSystems { get; } = new List<IPaymentProcessor>();
 
+        /// <summary>How many of the next submits fail, as when another terminal changed the order first.</summary>
+        public int ModifiedElsewhereSubmits { get; set; }
+
         public InMemoryFront()
         {
             CurrentUser = Cashier;
@@ -506,6 +509,11 @@ namespace Resto.Front.Api.InMemory
             var edits = ((EditSession)editSession).Edits;
             lock (_sync)
             {
+                if (ModifiedElsewhereSubmits > 0)
+                {
+                    ModifiedElsewhereSubmits--;
+                    throw new EntityModifiedException("The order was changed on another terminal");
+                }
                 foreach (var (orderId, edit) in edits)
                     edit(FindOrder(orderId) ?? throw new EntityNotFoundException($"Order {orderId} not found"));
             }

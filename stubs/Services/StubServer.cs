@@ -73,6 +73,9 @@ namespace Stubs.Services
         /// <summary>How many of the next requests are answered 503, as by a server that is briefly down.</summary>
         public int FailNextRequests { get; set; }
 
+        /// <summary>How many of the next requests are answered as usual before <see cref="FailNextRequests"/> fail.</summary>
+        public int PassNextRequests { get; set; }
+
         /// <summary>Every request taken so far.</summary>
         public IReadOnlyList<StubRequest> Requests
         {
@@ -116,7 +119,7 @@ namespace Stubs.Services
                     bool unavailable;
                     lock (_requests)
                     {
-                        unavailable = FailNextRequests > 0;
+                        unavailable = FailNextRequests > 0 && PassNextRequests-- <= 0;
                         if (unavailable)
                             FailNextRequests--;
                     }

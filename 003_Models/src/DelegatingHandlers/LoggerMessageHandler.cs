@@ -6,7 +6,7 @@ using Serilog;
 namespace ZallaTix.Sdk.DelegatingHandlers
 {
     /// <summary>
-    /// Writes each request and its answer to the log.
+    /// Writes each request, without its body, which may hold a sale token, and its answer to the log.
     /// </summary>
     public class LoggerMessageHandler : DelegatingHandler
     {
@@ -19,8 +19,7 @@ namespace ZallaTix.Sdk.DelegatingHandlers
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var body = request.Content == null ? null : await request.Content.ReadAsStringAsync().ConfigureAwait(false);
-            _logger.Information("{Method} {Uri} {Body}", request.Method, request.RequestUri, body);
+            _logger.Information("{Method} {Uri}", request.Method, request.RequestUri);
             var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
             var answer = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             _logger.Information("{Method} {Uri}: {StatusCode} {Answer}", request.Method, request.RequestUri, (int)response.StatusCode, answer);

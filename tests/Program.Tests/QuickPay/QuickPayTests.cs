@@ -18,15 +18,17 @@ namespace Program.Tests.QuickPay
         public void Pay_TokenOnTheOrderPaysAndIsRemoved()
         {
             using var stand = new QuickPayStand();
-            var order = stand.AddOrderWithToken("bst-1", SaleTokenState.Paying, ("Soup", 150, 2));
+            var order = stand.AddOrderWithToken("bst-1-of-a-sale", SaleTokenState.Paying, ("Soup", 150, 2));
 
             var transactionId = stand.Pay(order);
 
             var quickPayOrder = stand.Server.QuickPay.FindOrder($"{order.Id}_{transactionId}");
-            Assert.Equal(("COMPLETED", 300m, "bst-1"), (quickPayOrder.PaymentStatus, quickPayOrder.Amount, quickPayOrder.Token));
+            Assert.Equal(("COMPLETED", 300m, "bst-1-of-a-sale"), (quickPayOrder.PaymentStatus, quickPayOrder.Amount, quickPayOrder.Token));
             Assert.Equal(quickPayOrder.OrderId, stand.Service.GetOrderId(order, stand.Front));
             Assert.Null(stand.Service.GetToken(order, stand.Front));
             Assert.Empty(stand.FailedPayments);
+            Assert.True(stand.Plugin.Logged("Get payment token"));
+            Assert.False(stand.Plugin.Logged("bst-1"));
         }
 
         [Fact]
@@ -87,6 +89,10 @@ namespace Program.Tests.QuickPay
             Assert.Equal("Ошибка при оплате ZallaTix", Assert.Throws<PaymentActionFailedException>(() => stand.Pay(down)).Message);
             Assert.Null(stand.Service.GetToken(down, stand.Front));
 
+            var rollbackUnseen = stand.AddOrderWithToken("bst-poor", SaleTokenState.ShortOfFunds, ("Tea", 90, 1));
+            (stand.Server.PassNextRequests, stand.Server.FailNextRequests) = (3, 1);
+            Assert.StartsWith("Ошибка \"504\"", Assert.Throws<PaymentActionFailedException>(() => stand.Pay(rollbackUnseen)).Message);
+
             var cancelled = stand.Front.AddOrder(("Tea", 90, 1));
             Assert.Throws<PaymentActionFailedException>(() => stand.Pay(cancelled));
             Assert.Equal("INVALID_PAYMENT_TOKEN", stand.FailedPayments.Last().FailedReasonCode);
@@ -118,6 +124,7 @@ namespace Program.Tests.QuickPay
             Assert.Equal((300m, PaymentStatus.None), (order.PaymentItems.Single().Sum, order.PaymentItems.Single().Status));
 
             order.Items.Add(new Resto.Front.Api.InMemory.OrderItem { Name = "Tea", Price = 50 });
+            stand.Front.ModifiedElsewhereSubmits = 1;
             stand.Service.AddYPaymentItem(order, stand.Front, stand.Front.ViewManager);
             Assert.Equal(350m, order.PaymentItems.Single().Sum);
 

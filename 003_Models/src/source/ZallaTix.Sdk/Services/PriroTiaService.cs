@@ -277,10 +277,10 @@ namespace ZallaTix.Sdk.Services
                         // Если объект оплаты найден и сумма оплаты больше нуля - то обновляем сумму 
                         else
                         {
-                            resultSum = prirotiaPayment.Sum + resultSum;
+                            var paymentSum = prirotiaPayment.Sum + resultSum;
 
-                            if(resultSum > 0)
-                                session.ChangePaymentItemSum(resultSum, 0, resultSum, prirotiaPayment, order);
+                            if(paymentSum > 0)
+                                session.ChangePaymentItemSum(paymentSum, 0, paymentSum, prirotiaPayment, order);
                             // если сумма оплаты - 0 и меньше то удаляем оплату
                             else
                                 RemoveYandexQuicPayment(prirotiaPayment.Type.Id, order, operationService);

@@ -215,7 +215,7 @@ namespace ZallaTix.Sdk.Processors
 
                 var token = _priroTiaService.GetToken(orderResto, operationService) ?? _transformerProcessor.Process(_viewService.ShowScanRequestHandlingView());
 
-                DebugPayLogger("Get payment token - " + token);
+                DebugPayLogger("Get payment token");
 
                 var networkPolicy = RetryPolicyExtension.GetNetworkPipeline("CreatePaymentTransaction", 5, _logger);
 
@@ -357,6 +357,8 @@ namespace ZallaTix.Sdk.Processors
                 var status = RetryPolicyExtension.GetCheckStatusPipeline(_logger)
                     .Execute(()=> _priroTiaClient.CheckStatus(transaction.TransactionId)!?? throw new NetworkConnectException("Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение"));
 
+                if (status.StatusCode != 200)
+                    throw new NetworkConnectException(status.Reason!);
 
                 if (status.Data.Order.PaymentStatus==PaymentStatus.PENDING)
                 {
@@ -533,6 +535,8 @@ namespace ZallaTix.Sdk.Processors
             catch (Exception e)
             {
                 _logger.Error(e, $"Run {nameof(ReturnPayment)} is failed");
+                if (e is PaymentActionFailedException)
+                    throw;
                 throw new PaymentActionFailedException($"Ошибка при оплате {paymentType?.Name ?? "Yandex quick pay"}",
                     false);
             }
