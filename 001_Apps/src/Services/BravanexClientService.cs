@@ -33,7 +33,7 @@ namespace Plugin.PelnoLor.App.Services
             SendOrder = new Subject<RxOrderEvent>();
 
             SendOrder.WhereNotNull()
-                .Throttle(TimeSpan.FromMilliseconds(200))
+                .GroupBy(orderEvent => orderEvent.OrderId).SelectMany(order => order.Throttle(TimeSpan.FromMilliseconds(200)))
                 .Subscribe(SendOrderHandler)
                 .DisposeWith(_disposables);
 
@@ -58,7 +58,7 @@ namespace Plugin.PelnoLor.App.Services
             }
             catch (Exception exception)
             {
-                _logger?.InfoFormat("[ERROR] Error sending order", exception);
+                _logger?.Error($"Error sending order: {exception}");
             }
         }
 

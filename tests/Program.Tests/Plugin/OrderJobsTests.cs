@@ -52,11 +52,14 @@ namespace Program.Tests.Plugin
         {
             using var stand = new PluginStand();
             var order = stand.Front.AddOrder(("Soup", 150, 2), ("Tea", 40, 1));
+            var next = stand.Front.AddOrder(("Tea", 40, 1));
             CheckIn(stand, order, "79000000001", "Anna");
 
             stand.Front.CloseOrder(order, stand.Cash);
+            stand.Front.CloseOrder(next, stand.Cash);
 
-            PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));
+            PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString())
+                                      && stand.Server.PelnoLor.Purchases.ContainsKey(next.Id.ToString()));
             var purchase = stand.Server.PelnoLor.Purchases[order.Id.ToString()];
             Assert.Equal((340m, "79000000001", 2), (purchase.Price, purchase.UserPhone, purchase.Items.Count));
             Assert.Equal("Cash", (string)purchase.Attributes["payment_type"]);
@@ -145,11 +148,12 @@ namespace Program.Tests.Plugin
 
             var withoutPhone = stand.Front.AddDeliveryOrder(new Client(), ("Soup", 150, 1));
             var delivery = stand.Front.AddDeliveryOrder(client, ("Soup", 150, 1), ("Pizza", 500, 1));
+            var next = stand.Front.AddDeliveryOrder(client, ("Tea", 40, 1));
 
-            PluginStand.WaitFor(() => delivery.Items.Last().Comment?.Comment == "Anna");
+            PluginStand.WaitFor(() => delivery.Items.Last().Comment?.Comment == "Anna" && next.Items.Single().Comment?.Comment == "Anna");
             Assert.Null(delivery.Items.First().Comment);
             Assert.Null(withoutPhone.Items.Single().Comment);
-            Assert.Single(stand.Server.Requests, r => r.Path == "api/v2/users/info");
+            Assert.Equal(2, stand.Server.Requests.Count(r => r.Path == "api/v2/users/info"));
             stand.Front.CloseOrder(delivery, stand.Cash);
             PluginStand.WaitFor(() => delivery.ExternalData.TryGetValue("PelnoLorAttributes", out var json)
                                       && (string)JObject.Parse(json)["delivery_type"] == "delivery" && JObject.Parse(json)["close_sate_time"].Type == JTokenType.Date);

@@ -13,6 +13,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
     {
         private string _code;
         private string _sentCode;
+        private string _sentPhone;
 
         public GuestRegistrationModel(Guid orderId, IViewManager viewManager, Action<Exception> onError, IOperationService operationService)
             : base(orderId, viewManager, onError, operationService)
@@ -27,6 +28,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
 
         public void SendCode() => RunLoadingOperation(() =>
         {
+            _sentPhone = Phone;
             _sentCode = PluginContext.Kernel.Get<ISenderClient>().SendSmsCode(Phone).Data?.SmsCode;
             if (_sentCode == null)
                 OperationService.AddErrorMessage($"Не удалось отправить SMS-код на номер {Phone}");
@@ -36,7 +38,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
 
         public void Register() => RunLoadingOperation(() =>
         {
-            if (_sentCode == null || Code != _sentCode)
+            if (_sentCode == null || Code != _sentCode || Phone != _sentPhone)
             {
                 OperationService.AddErrorMessage("Неверный SMS-код");
                 return;

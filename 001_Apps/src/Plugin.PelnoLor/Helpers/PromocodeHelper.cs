@@ -55,7 +55,7 @@ namespace Plugin.PelnoLor.App.Helpers
         public static string TryGetServiceMessage(string promocode, string phone)
         {
             var found = Search(promocode, phone).Data?.Promocodes?.FirstOrDefault();
-            if (found == null || !found.CanBeApplied || found.IsExpired)
+            if (found == null || found.Group != null && !found.Group.IsEnabled || !found.CanBeApplied || found.IsExpired)
                 return null;
             return (found.MarketingAction ?? found.PossibleMarketingAction)?.Select(action => action.ServiceMsg)
                 .FirstOrDefault(message => !string.IsNullOrWhiteSpace(message)) ?? string.Empty;

@@ -259,7 +259,7 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
                     return;
                 }
 
-                HandleRawKeyDown(virtualKey);
+                HandleRawKeyDown(virtualKey, raw.Header.Device);
             }
             finally
             {
@@ -267,7 +267,7 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
             }
         }
 
-        private void HandleRawKeyDown(ushort vKey)
+        private void HandleRawKeyDown(ushort vKey, IntPtr device)
         {
             DateTime now = DateTime.UtcNow;
 
@@ -282,7 +282,11 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
 
             if (vKey == VkReturn)
             {
-                Flush(_rawBuffer, "RAW");
+                // A device is taken as the scanner once it has sent a barcode; a keyboard sends none.
+                if (Flush(_rawBuffer, "RAW"))
+                {
+                    _selectedScannerDevice = device;
+                }
 
                 _wedgeBuffer.Clear();
                 _isWedgeInput = false;
@@ -387,11 +391,11 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
             }
         }
 
-        private void Flush(StringBuilder buffer, string source)
+        private bool Flush(StringBuilder buffer, string source)
         {
             if (buffer.Length == 0)
             {
-                return;
+                return false;
             }
 
             string result = buffer.ToString().Trim();
@@ -399,13 +403,14 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
 
             if (string.IsNullOrWhiteSpace(result) || result.Length < DefaultMinimumBarcodeLength)
             {
-                return;
+                return false;
             }
 
             Log.Information("Barcode scanned: {Barcode}", result);
             Log.Debug("BarcodeScanned; source={Source}, value='{Barcode}'", source, result);
 
             _processBarcode?.Invoke(result);
+            return true;
         }
 
         private bool ShouldSuppressWedge(DateTime nowUtc)
@@ -415,7 +420,7 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
                 return false;
             }
 
-            if (_lastRawCharTimeUtc == DateTime.MinValue)
+            if (_lastRawCharTimeUtc == DateTime.MinValue || _selectedScannerDevice == IntPtr.Zero)
             {
                 return false;
             }
@@ -451,8 +456,7 @@ namespace Plugin.PelnoLor.App.Wpf.Helpers
 
             if (looksLikeScanner)
             {
-                _selectedScannerDevice = deviceHandle;
-                Debug.WriteLine($"UsbRawStrategy selected scanner device: {name}", "RawInput");
+                Debug.WriteLine($"UsbRawStrategy takes input of device: {name}", "RawInput");
                 return true;
             }
 

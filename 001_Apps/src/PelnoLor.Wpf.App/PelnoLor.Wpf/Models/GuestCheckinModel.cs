@@ -165,16 +165,16 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                     return;
                 }
 
-                if (string.IsNullOrWhiteSpace(_cardNumber))
+                if (string.IsNullOrWhiteSpace(value))
                 {
                     IsPhoneEnabled = true;
                     IsCardNumberEnabled = true;
                 }
                 else
                 {
+                    Phone = string.Empty;
                     IsPhoneEnabled = false;
                     IsCardNumberEnabled = true;
-                    Phone = string.Empty;
                 }
 
                 _cardNumber = value;
@@ -241,7 +241,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                 {
                     var order = PluginContext.Operations.GetOrderById(_orderId);
                     SetLoadingMessage(CultureHelper.GetCultureString("string_request_information_about_guest"));
-                    if (!string.IsNullOrWhiteSpace(Phone))
+                    if (!PhoneHelper.RealCodes.Contains(Phone))
                     {
                         var userDataResult = PluginContext.UserClient.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, Phone));
                         var userData = userDataResult.Data;
@@ -251,7 +251,6 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                             return;
                         }
 
-                        _checkInByHand = true;
                         order = order.SetCheckInByHand(_checkInByHand, _operationService);
                         order.SetCheckinData(CheckinData.Parse(userData), _operationService, _checkInByHand ? null : _lastBarcodeScanned);
 
@@ -273,13 +272,13 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                             return;
                         }
 
-                        _checkInByHand = true;
                         order = order.SetCheckInByHand(_checkInByHand, _operationService);
                         order.SetCheckinData(CheckinData.Parse(userData), _operationService, _checkInByHand ? null : _lastBarcodeScanned);
                     }
                     else
                     {
                         PluginContext.Operations.AddErrorMessage(CultureHelper.GetCultureString("string_you_must_enter_phone_or_card_number"));
+                        return;
                     }
 
                     SetLoadingMessage(CultureHelper.GetCultureString("string_opening_information_about_guest"));
@@ -291,6 +290,7 @@ namespace Plugin.PelnoLor.App.Wpf.Models
                 {
                     _checkInByHand = true;
                     Log.Error(e, "При переходе на экран с информацией о госте произошел сбой");
+                    PluginContext.Operations.AddErrorMessage(e.Message);
                 }
             });
         }

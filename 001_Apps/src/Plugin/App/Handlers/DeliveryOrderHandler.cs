@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Disposables;
@@ -20,22 +21,22 @@ namespace Plugin.PelnoLor.App.Handlers
     public sealed class DeliveryOrderHandler : IDisposable
     {
         private readonly IDisposable _subscription;
-        private readonly List<Guid> _commentedItems;
+        private readonly ConcurrentBag<Guid> _commentedItems;
 
         internal DeliveryOrderHandler()
         {
-            _commentedItems = new List<Guid>();
+            _commentedItems = new ConcurrentBag<Guid>();
             
             _subscription = new CompositeDisposable
             {
                 PluginContext.Notifications.DeliveryOrderChanged.Select(item => item.Entity)
                     .Where(item => item.Status == OrderStatus.New)
-                    .Throttle(TimeSpan.FromSeconds(1))
+                    .GroupBy(item => item.Id).SelectMany(order => order.Throttle(TimeSpan.FromSeconds(1)))
                     .Subscribe(OnDeliveryCreated),
                 
                 PluginContext.Notifications.DeliveryOrderChanged.Select(item => item.Entity)
                     .Where(item => item.Status == OrderStatus.Closed)
-                    .Throttle(TimeSpan.FromSeconds(1))
+                    .GroupBy(item => item.Id).SelectMany(order => order.Throttle(TimeSpan.FromSeconds(1)))
                     .Subscribe(deliveryOrder => deliveryOrder.SetPelnoLorAttributes(deliveryOrder.GetOrderAttributes()))
             };
         }

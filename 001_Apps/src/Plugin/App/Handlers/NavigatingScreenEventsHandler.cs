@@ -361,9 +361,9 @@ namespace Plugin.PelnoLor.App.Handlers
                     }
 
                     Polly.Policy.Handle<EntityAlreadyInUseException>()
-                        .WaitAndRetry(5, _ => 1.Seconds(), (exception, span) =>
+                        .WaitAndRetry(5, _ => 1.Seconds(), (exception, span, attempt, _) =>
                         {
-                            Log.Warning(exception, "[{0}/5] Add comment about guest to position is failed", span);
+                            Log.Warning(exception, "[{0}/5] Add comment about guest to position is failed", attempt);
                         }).Execute(() => editSession.SubmitChanges(operationService));
                 }
                 catch (ConstraintViolationException)
@@ -408,9 +408,9 @@ namespace Plugin.PelnoLor.App.Handlers
                     }
                     
                     Polly.Policy.Handle<EntityAlreadyInUseException>()
-                        .WaitAndRetry(5, _ => 1.Seconds(), (exception, span) =>
+                        .WaitAndRetry(5, _ => 1.Seconds(), (exception, span, attempt, _) =>
                         {
-                            Log.Warning(exception, "[{0}/5] Add comment about guest to position is failed", span);
+                            Log.Warning(exception, "[{0}/5] Add comment about guest to position is failed", attempt);
                         }).Execute(() => editSession.SubmitChanges(operationService));
                 }
                 catch (ConstraintViolationException)

@@ -49,7 +49,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
         /// </summary>
         public static void ShowRetryCalcIfError(this IViewManager viewManager, IOperationService operationService, IOrder order)
         {
-            order.SetMarketingActionCalcData(null, operationService);
+            order = order.SetMarketingActionCalcData(null, operationService);
             while (!order.CalcPelnoLor(operationService))
             {
                 if (!viewManager.ShowYesNoPopup("PelnoLor", "Не удалось рассчитать скидки PelnoLor. Повторить?"))

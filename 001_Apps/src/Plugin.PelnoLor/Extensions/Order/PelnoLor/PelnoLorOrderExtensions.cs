@@ -40,7 +40,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
         public static IOrder ClearCheckinData(this IOrder order, IOperationService operationService = null)
         {
             order.TrySetExternalData<CheckinData>(CheckinDataKey, null, operationService);
-            order.TrySetExternalData(CheckInByHandKey, false, operationService);
+            order.GetCurrentVersion(operationService).TrySetExternalData(CheckInByHandKey, false, operationService);
             return order.GetCurrentVersion(operationService);
         }
 
@@ -119,7 +119,7 @@ namespace Plugin.PelnoLor.App.Extensions.Order.PelnoLor
 
             var attributes = order.GetOrderAttributes();
             attributes.Source = order.GetExternalData<PurchaseAttributes>(AttributesKey)?.Source;
-            order.SetPelnoLorAttributes(attributes);
+            order = order.SetPelnoLorAttributes(attributes);
             var discountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType()?.Id;
             var phone = order.GetCheckinData()?.UserPhone;
             var requestParams = new Dictionary<CreatePurchaseParam, object>

@@ -69,7 +69,7 @@ namespace Plugin.PelnoLor.App.Handlers
                 PluginContext.Notifications.OrderChanged
                     .Where(e => e.EventType == Resto.Front.Api.Data.Common.EntityEventType.Updated)
                     .Where(e => e.Entity.Status == OrderStatus.Closed)
-                    .Throttle(TimeSpan.FromSeconds(1))
+                    .GroupBy(e => e.Entity.Id).SelectMany(order => order.Throttle(TimeSpan.FromSeconds(1)))
                     .Subscribe(PayAndCloseOrder),
                 
                 // Subscribe Notifications.PaymentScreenUpdated
@@ -79,7 +79,14 @@ namespace Plugin.PelnoLor.App.Handlers
                         {
                             Task.Factory.StartNew(() =>
                             {
-                                PluginContext.BravanexClientService.SendOrder.OnNext(new RxOrderEvent { OrderId = args.Item1.OrderId });
+                                try
+                                {
+                                    PluginContext.BravanexClientService.SendOrder.OnNext(new RxOrderEvent { OrderId = args.Item1.OrderId });
+                                }
+                                catch (Exception e)
+                                {
+                                    Log.Error(e, "При отправке данных о заказе в приложение Bravanex произошла ошибка");
+                                }
                             });
                         }
                     ),

@@ -40,7 +40,7 @@ namespace Plugin.PelnoLor.App.Handlers
             // Обработчик ошибок платежа Яндекс
             RxZallaTixEvents.QuickPayFailedPaymentEvents
                 .WhereNotNull()
-                .Throttle(500.Milliseconds())
+                .GroupBy(failedPayment => failedPayment.OrderId).SelectMany(order => order.Throttle(500.Milliseconds()))
                 .Subscribe(ErrorHandler)
                 .DisposeWith(_disposable);
         }
