@@ -109,6 +109,7 @@ namespace Program.Tests.Clients
             Assert.Equal(new[] { "A", "B" }, stand.Users.GetUserTags("+79000000001").Data.Events.Select(t => t.Name));
             var deleted = stand.Users.DeleteUserTags(Phone("+79000000001"), new AddTagsParams(), new List<string> { "A" });
             Assert.Equal(new[] { "B" }, deleted.Data.Events.Select(t => t.Name));
+            Assert.Equal(new[] { "B" }, stand.Users.DeleteUserTags(Phone("+79000000001"), new AddTagsParams()).Data.Events.Select(t => t.Name));
             var tagParams = JsonConvert.DeserializeObject<Dictionary<string, string>>(stand.Server.Requests.First(r => r.Path.EndsWith("tags/add")).Query["params"]);
             Assert.Equal("1", tagParams["store_department_id"]);
 
@@ -163,8 +164,9 @@ namespace Program.Tests.Clients
             var premium = stand.Promocodes.SearchPromocodeMtsPremium(new Dictionary<CalcParam, object>
             {
                 { CalcParam.Items, new[] { new Product { Sku = "soup", Price = 100, Quantity = 1 } } }
-            }).Data;
+            }, new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, "79000000001")).Data;
             Assert.Equal(100, premium.Cart.TotalPrice);
+            Assert.Equal("79000000001", stand.Server.Requests.Last().Query["user_phone"]);
         }
 
         [Fact]
@@ -180,8 +182,12 @@ namespace Program.Tests.Clients
             Assert.Equal(category.Id, stand.Departments.GetDepartmentTags().Data.Tags.Single().CategoryId);
 
             Assert.Equal(ResponceStatus.Ok, stand.Departments.DeleteTag(tag.Id).Data.Status);
+            stand.Departments.AddTagToDepartment(tag.Id, null);
+            Assert.Equal(2, stand.Server.Requests.Count(r => r.Path.EndsWith("departments/tags/add")));
+            Assert.NotEqual(tag.Id, stand.Departments.CreateTag("Chef", category.Id).Data.Id);
             Assert.Equal(ResponceStatus.Ok, stand.Departments.DeleteTagsCategory(category.Id).Data.Status);
             Assert.Empty(stand.Server.PelnoLor.TagCategories);
+            Assert.NotEqual(category.Id, stand.Departments.CreateTagsCategory("Kitchen").Data.Id);
         }
 
         [Fact]

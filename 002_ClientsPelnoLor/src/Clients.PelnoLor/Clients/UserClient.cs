@@ -373,7 +373,7 @@ namespace Clients.PelnoLor.Clients
 
                     requestParams.StoreDepartmentId = pelnolorConfig.StoreDepartmentId;
                     request.AddParameterIfNotNull(userId);
-                    request.AddParameterIfNotNull("tags", string.Join(",", tags));
+                    request.AddParameterIfNotNull("tags", tags == null ? null : string.Join(",", tags));
                     request.AddParameterIfNotNull("params", JsonConvert.SerializeObject(requestParams, Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
 
                     return restClient.Execute<UserTagsResponseContent>(request, Logger);

@@ -75,7 +75,7 @@ namespace Clients.PelnoLor.Clients
                                 }
                                 catch (Exception ex)
                                 {
-                                    Log.Information($"Выполнен запрос `api/v2/partners/departments/list`. Не удалось залогировать департамент по Id из конфигурации: ", ex.Message);
+                                    Log.Information($"Выполнен запрос `api/v2/partners/departments/list`. Не удалось залогировать департамент по Id из конфигурации: {{ErrorMessage}}", ex.Message);
                                 }
 
                                 return null;
@@ -161,11 +161,9 @@ namespace Clients.PelnoLor.Clients
                     Method = Method.Get
                 }.AddParameterIfNotNull(StoreDepartmentIdKey, config.StoreDepartmentId)
                 .AddParameterIfNotNull(NameQueryParam, categoryName);
-                return client.CachedExecute<DepartmentsTagsCategoryCreateResponseContent>(
+                return client.Execute<DepartmentsTagsCategoryCreateResponseContent>(
                     restRequest,
-                    Logger,
-                    AppCache,
-                    TimeSpan.FromHours(3));
+                    Logger);
             }
             catch (Exception exception)
             {
@@ -190,11 +188,9 @@ namespace Clients.PelnoLor.Clients
                 }.AddParameterIfNotNull(StoreDepartmentIdKey, config.StoreDepartmentId)
                 .AddParameterIfNotNull(NameQueryParam, tagName)
                 .AddParameterIfNotNull(CategoryIdQueryParam, categoryId);
-                return client.CachedExecute<DepartmentsTagsCreateResponseContent>(
+                return client.Execute<DepartmentsTagsCreateResponseContent>(
                     restRequest,
-                    Logger,
-                    AppCache,
-                    TimeSpan.FromHours(3));
+                    Logger);
             }
             catch (Exception exception)
             {
@@ -223,11 +219,9 @@ namespace Clients.PelnoLor.Clients
                     .AddParameterIfNotNull(TagIdQueryParam, tagId)
                     .AddParameterIfNotNull(DepartmentIdQueryParam, departmentId ?? defaultDepartmentId);
 
-                return client.CachedExecute<DepartmentsTagsAddResponseContent>(
+                return client.Execute<DepartmentsTagsAddResponseContent>(
                     restRequest,
-                    Logger,
-                    AppCache,
-                    TimeSpan.FromHours(3));
+                    Logger);
             }
             catch (Exception exception)
             {
@@ -252,11 +246,9 @@ namespace Clients.PelnoLor.Clients
                     Method = Method.Get
                 }.AddParameterIfNotNull(StoreDepartmentIdKey, config.StoreDepartmentId)
                 .AddParameterIfNotNull(TagIdQueryParam, tagId);
-                return client.CachedExecute<BasePelnoLorResponceContent>(
+                return client.Execute<BasePelnoLorResponceContent>(
                     restRequest,
-                    Logger,
-                    AppCache,
-                    TimeSpan.FromHours(3));
+                    Logger);
             }
             catch (Exception exception)
             {
@@ -281,11 +273,9 @@ namespace Clients.PelnoLor.Clients
                     Method = Method.Get
                 }.AddParameterIfNotNull(StoreDepartmentIdKey, config.StoreDepartmentId)
                 .AddParameterIfNotNull(CategoryIdQueryParam, categoryId);
-                return client.CachedExecute<BasePelnoLorResponceContent>(
+                return client.Execute<BasePelnoLorResponceContent>(
                     restRequest,
-                    Logger,
-                    AppCache,
-                    TimeSpan.FromHours(3));
+                    Logger);
             }
             catch (Exception exception)
             {

@@ -125,6 +125,7 @@ namespace Clients.PelnoLor.Clients
                 };
                 
                 requestParams.Where(param => param.Value != null).ToList().ForEach(param => restRequest.AddParameterIfNotNull(param));
+                restRequest.AddParameterIfNotNull(userIdParam);
                 
                 return client.Execute<CalcResponceContent>(
                     restRequest,
