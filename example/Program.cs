@@ -128,9 +128,10 @@ namespace Example
 
         private static (string Name, decimal Price, decimal Amount) ParseItem(string text)
         {
-            var parts = text.Split(':', 'x');
-            return (parts[0], decimal.Parse(parts[1], CultureInfo.InvariantCulture),
-                parts.Length > 2 ? decimal.Parse(parts[2], CultureInfo.InvariantCulture) : 1);
+            var colon = text.LastIndexOf(':');
+            var parts = text.Substring(colon + 1).Split('x');
+            return (text.Substring(0, colon), decimal.Parse(parts[0], CultureInfo.InvariantCulture),
+                parts.Length > 1 ? decimal.Parse(parts[1], CultureInfo.InvariantCulture) : 1);
         }
 
         private static readonly Dictionary<Guid, HashSet<string>> Printed = new Dictionary<Guid, HashSet<string>>();
