@@ -102,7 +102,7 @@ namespace Program.Tests.Plugin
             PluginContext.Config.InternetCheckHosts = new List<string>();
 
             using var worker = new InternetConnectionCheckWorker();
-            System.Threading.Thread.Sleep(1000);
+            worker.Elapsed();
             Assert.False(stand.Logged("The Internet was not available"));
 
             PluginContext.Config.InternetCheckHosts = new List<string> { "127.0.0.1" };
