@@ -119,9 +119,11 @@ namespace Stubs.Services
                     bool unavailable;
                     lock (_requests)
                     {
-                        unavailable = FailNextRequests > 0 && PassNextRequests-- <= 0;
+                        unavailable = FailNextRequests > 0 && PassNextRequests == 0;
                         if (unavailable)
                             FailNextRequests--;
+                        else if (FailNextRequests > 0)
+                            PassNextRequests--;
                     }
                     response = unavailable
                         ? StubResponse.Status(503, new { status = "error", message = "service unavailable" })

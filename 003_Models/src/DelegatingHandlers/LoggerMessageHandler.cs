@@ -6,7 +6,7 @@ using Serilog;
 namespace ZallaTix.Sdk.DelegatingHandlers
 {
     /// <summary>
-    /// Writes each request, without its body, which may hold a sale token, and its answer to the log.
+    /// Writes each request and its answer to the log; not the request's body, which may hold a sale token.
     /// </summary>
     public class LoggerMessageHandler : DelegatingHandler
     {
