@@ -43,7 +43,7 @@ namespace ZallaTix.Sdk.Extensions
                     {
                         logger?.Error(args.Outcome.Exception, "[{processor}:{method}] Error execute payment. Attempt: {count}",
                             nameof(PriroTiaPaymentProcessor), nameof(PriroTiaPaymentProcessor.Pay), args.AttemptNumber);
-                        priroTiaService.RemoveYToken(orderId: orderId, isStoreLevel: false, operationService: operationService);
+                        priroTiaService.RemoveYToken(orderId: orderId, removePaymentItem: false, operationService: operationService);
                         return default;
                     }
                 })

@@ -13,8 +13,8 @@ namespace ZallaTix.Sdk.Interfaces
         string GetToken(IOrder order, IOperationService operationService);
         void AddYToken(IOrder order, string token, IOperationService operationService);
         void AddYToken(PriroTiaData data, IOperationService operationService);
-        void RemoveYToken(IOrder order, bool quiet, IOperationService operationService);
-        void RemoveYToken(Guid orderId, bool isStoreLevel, IOperationService operationService);
+        void RemoveYToken(IOrder order, bool removePaymentItem, IOperationService operationService);
+        void RemoveYToken(Guid orderId, bool removePaymentItem, IOperationService operationService);
         bool AddYPaymentItem(IOrder order, IOperationService operationService, IViewManager viewManager);
         string AddYOrderId(IOrder order, Guid transactionId, IOperationService operationService);
         string GetOrderId(IOrder order, IOperationService operationService);

@@ -152,16 +152,16 @@ namespace ZallaTix.Sdk.Processors
                         nameof(ReasonCode.QUICKPAY_INVALID_BST) =>
                             $"Ошибка токена при оплате {paymentItem.Type.Name} после {maxAttempts} попыток",
                         
-                        "CONNECTION_ERROR" => 
+                        YandexQuickPaymentException.CONNECTION_ERROR =>
                             "Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение",
 
                         nameof(ReasonCode.NOT_ENOUGH_FUNDS) =>
                             "Недостаточно средств у покупателя\r\n(на выбранном методе оплаты в аккаунте ZallaTix)",
                         
-                        "PAYMENT_RETRY_LIMIT_EXCEEDED" =>
+                        YandexQuickPaymentException.PAYMENT_RETRY_LIMIT_EXCEEDED =>
                             "Ошибка. Не удалось дождаться терминального статуса заказа",
 
-                        "INVALID_ROLLBACK" =>
+                        YandexQuickPaymentException.INVALID_ROLLBACK =>
                             $"Не удалось выполнить операцию rollback",
                         
                         _ => 
@@ -203,7 +203,7 @@ namespace ZallaTix.Sdk.Processors
             }
             finally
             {
-                _priroTiaService.RemoveYToken(order, quiet: false, operationService: operationService);
+                _priroTiaService.RemoveYToken(order, removePaymentItem: false, operationService: operationService);
             }
         }
 
@@ -237,7 +237,7 @@ namespace ZallaTix.Sdk.Processors
 
                     case >= 400 and < 500:
 
-                        if(response.ReasonCode == "QUICKPAY_INVALID_BST")
+                        if(response.ReasonCode == nameof(ReasonCode.QUICKPAY_INVALID_BST))
                         {
                             // Если получили ошибку 400 и код ошибки INVALID_BST, то токен уже не валидный и платежка такую транзакцию не отменит потому как отменять просто нечего
                             // Этот случай нужно обрабатывать отдельно запись что токен не валидный
@@ -355,7 +355,7 @@ namespace ZallaTix.Sdk.Processors
                     _priroTiaClient.Rollback(transaction.TransactionId) ?? throw new NetworkConnectException("Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение"));
 
                 var status = RetryPolicyExtension.GetCheckStatusPipeline(_logger)
-                    .Execute(()=> _priroTiaClient.CheckStatus(transaction.TransactionId)!?? throw new NetworkConnectException("Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение"));
+                    .Execute(()=> _priroTiaClient.CheckStatus(transaction.TransactionId) ?? throw new NetworkConnectException("Ошибка \"504\". Нет связи с ZallaTix\r\nПроверьте интернет-соединение"));
 
                 if (status.StatusCode != 200)
                     throw new NetworkConnectException(status.Reason!);

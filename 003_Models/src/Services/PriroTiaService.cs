@@ -19,6 +19,7 @@ using ZallaTix.Sdk.Data;
 using ZallaTix.Sdk.Exceptions;
 using ZallaTix.Sdk.Interfaces;
 using ZallaTix.Sdk.Models;
+using ZallaTix.Sdk.Processors;
 
 namespace ZallaTix.Sdk.Services
 {
@@ -81,7 +82,7 @@ namespace ZallaTix.Sdk.Services
 
                 var paymentId = GetPaymentId(operationService);
                 if (paymentId.HasValue)
-                    RemoveYandexQuicPayment(paymentId.Value, order, operationService);
+                    RemoveYandexQuickPayment(paymentId.Value, order, operationService);
                 
                 _externalDataService.SetOrderExternalData(UsePriroTiaAttributeKey, string.Empty, order);
                 return false;
@@ -133,7 +134,7 @@ namespace ZallaTix.Sdk.Services
                 {
                     var paymentId = GetPaymentId(operationService);
                     if (paymentId.HasValue)
-                        RemoveYandexQuicPayment(paymentId.Value, order, operationService);
+                        RemoveYandexQuickPayment(paymentId.Value, order, operationService);
                 }
                 
                 _logger.Information($"Remove PriroTiaData for order {order.Number}.");
@@ -178,7 +179,7 @@ namespace ZallaTix.Sdk.Services
                     IPaymentType payment = null;
                     var payments = operationService.GetPaymentTypes();
                     if (payments.Any())
-                        payment = payments.FirstOrDefault(q => operationService.GetPaymentSystemKey(q) == "YandexQuickPay");
+                        payment = payments.FirstOrDefault(q => operationService.GetPaymentSystemKey(q) == PriroTiaPaymentProcessor.Key);
 
                     entry.SetAbsoluteExpiration(payment == null
                         ? 1.Seconds()
@@ -283,7 +284,7 @@ namespace ZallaTix.Sdk.Services
                                 session.ChangePaymentItemSum(paymentSum, 0, paymentSum, prirotiaPayment, order);
                             // если сумма оплаты - 0 и меньше то удаляем оплату
                             else
-                                RemoveYandexQuicPayment(prirotiaPayment.Type.Id, order, operationService);
+                                RemoveYandexQuickPayment(prirotiaPayment.Type.Id, order, operationService);
                         }
                         
                         if (session.HasChanges)
@@ -319,15 +320,15 @@ namespace ZallaTix.Sdk.Services
             }
         }
 
-        private void RemoveYandexQuicPayment(Guid paymentId, IOrder order, IOperationService operationService)
+        private void RemoveYandexQuickPayment(Guid paymentId, IOrder order, IOperationService operationService)
         {
-            foreach (var oldZallaTixment in order.Payments.Where(q => q.Type.Id.Equals(paymentId) && q.Status == PaymentStatus.None))
+            foreach (var oldPayment in order.Payments.Where(q => q.Type.Id.Equals(paymentId) && q.Status == PaymentStatus.None))
             {
                 try
                 {
                     order = operationService.TryGetOrderById(order.Id);
-                    operationService.DeleteExternalPaymentItem(oldZallaTixment, order, _credentials);
-                    _logger.Information("Remove old payment {name} item", oldZallaTixment.Type.Name);
+                    operationService.DeleteExternalPaymentItem(oldPayment, order, _credentials);
+                    _logger.Information("Remove old payment {name} item", oldPayment.Type.Name);
                 }
                 catch (Exception ex)
                 {
@@ -344,12 +345,12 @@ namespace ZallaTix.Sdk.Services
             try
             {
                 order = _operationService.TryGetOrderById(order.Id);
-                var IikoTransactionOrderId = $"{order.Id}_{transactionId}";
+                var iikoTransactionOrderId = $"{order.Id}_{transactionId}";
                 
-                _logger.Information($"Adding PriroTiaOrderIdKey for order [{order.Number}:{order.Id}]. set yandex transaction order id - [{IikoTransactionOrderId}]");
-                _externalDataService.SetOrderExternalData(PriroTiaOrderIdKey, IikoTransactionOrderId, order);
+                _logger.Information($"Adding PriroTiaOrderIdKey for order [{order.Number}:{order.Id}]. set yandex transaction order id - [{iikoTransactionOrderId}]");
+                _externalDataService.SetOrderExternalData(PriroTiaOrderIdKey, iikoTransactionOrderId, order);
 
-                return IikoTransactionOrderId;
+                return iikoTransactionOrderId;
             }
             catch (Exception ex)
             {
