@@ -36,8 +36,8 @@ namespace Clients.PelnoLor.Clients
         {
             try
             {
-                var pathResolver = LoginClient.Config;
-                var client = CreateClient(pathResolver, LoginClient);
+                var pelnolorConfig = LoginClient.Config;
+                var client = CreateClient(pelnolorConfig, LoginClient);
                 using (client)
                 {
                     var request = new RestRequest
@@ -69,8 +69,8 @@ namespace Clients.PelnoLor.Clients
 
         public RestResponse<DeletedPurchaseResponceContent> DeletePurchase(string orderNum)
         {
-            var pathResolver = LoginClient.Config;
-            var client = CreateClient(pathResolver, LoginClient);
+            var pelnolorConfig = LoginClient.Config;
+            var client = CreateClient(pelnolorConfig, LoginClient);
             using (client)
             {
                 try
@@ -97,8 +97,8 @@ namespace Clients.PelnoLor.Clients
 
         public RestResponse<PurchaseAttributeResponseContent> GetPurchaseAttribute()
         {
-            var pathResolver = LoginClient.Config;
-            var client = CreateClient(pathResolver, LoginClient);
+            var pelnolorConfig = LoginClient.Config;
+            var client = CreateClient(pelnolorConfig, LoginClient);
             using (client)
             {
                 try
@@ -109,7 +109,7 @@ namespace Clients.PelnoLor.Clients
                         Method = Method.Get,
                         Timeout = (int)TimeSpan.FromSeconds(20).TotalMilliseconds
                     }
-                        .AddParameterIfNotNull(StoreDepartmentIdKey, pathResolver.StoreDepartmentId);
+                        .AddParameterIfNotNull(StoreDepartmentIdKey, pelnolorConfig.StoreDepartmentId);
                     return client.SafeExecute<PurchaseAttributeResponseContent>(request,
                         Logger, retryAttempts: 10, retryInterval: (int)TimeSpan.FromSeconds(5).TotalSeconds);
                 }
@@ -123,8 +123,8 @@ namespace Clients.PelnoLor.Clients
 
         public RestResponse<CreatePurchaseAttributeResponseContent> CreatePurchaseAttribute(string attributeName)
         {
-            var pathResolver = LoginClient.Config;
-            var client = CreateClient(pathResolver, LoginClient);
+            var pelnolorConfig = LoginClient.Config;
+            var client = CreateClient(pelnolorConfig, LoginClient);
             using (client)
             {
                 try
@@ -134,7 +134,7 @@ namespace Clients.PelnoLor.Clients
                         Resource = UriPathAddPurchaseAttribute,
                         Method = Method.Get,
                         Timeout = (int)TimeSpan.FromSeconds(20).TotalMilliseconds
-                    }.AddParameterIfNotNull(StoreDepartmentIdKey, pathResolver.StoreDepartmentId)
+                    }.AddParameterIfNotNull(StoreDepartmentIdKey, pelnolorConfig.StoreDepartmentId)
                         .AddParameterIfNotNull("alias", attributeName)
                         .AddParameterIfNotNull("value_type", "str");
                     return client.SafeExecute<CreatePurchaseAttributeResponseContent>(request,
@@ -150,8 +150,8 @@ namespace Clients.PelnoLor.Clients
 
         public RestResponse<CalcResponceContent> Calc(Dictionary<CalcParam, object> requestParams, KeyValuePair<UserIdParam, object> userIdParam = default)
         {
-            var pathResolver = LoginClient.Config;
-            var client = CreateClient(pathResolver, LoginClient);
+            var pelnolorConfig = LoginClient.Config;
+            var client = CreateClient(pelnolorConfig, LoginClient);
 
             using (client)
             {

@@ -31,8 +31,8 @@ namespace Clients.PelnoLor.Clients
         /// <returns>The response containing the SMS code details.</returns>
         public RestResponse<SmsCodeResponceContent> SendSmsCode(string phone)
         {
-            var pathResolver = LoginClient.Config;
-            var client = CreateClient(pathResolver, LoginClient);
+            var pelnolorConfig = LoginClient.Config;
+            var client = CreateClient(pelnolorConfig, LoginClient);
             using (client)
             {
                 try
