@@ -81,7 +81,7 @@ namespace Program.Tests.Plugin
         [Fact]
         public void Storno_DeletesPurchaseClearsCheckinAndQueuesQuickPayRefund()
         {
-            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatix_payments"] = true);
             var order = stand.Front.AddOrder(("Soup", 150, 2));
             CheckIn(stand, order, "79000000001", "Anna");
             stand.Front.CloseOrder(order, stand.QuickPay);
@@ -97,7 +97,7 @@ namespace Program.Tests.Plugin
         [Fact]
         public void Storno_OfAnOrderWithoutCheckinOrQuickPay()
         {
-            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatix_payments"] = true);
             var order = stand.Front.AddOrder(("Soup", 150, 1));
             stand.Front.CloseOrder(order, stand.Cash);
             PluginStand.WaitFor(() => stand.Server.PelnoLor.Purchases.ContainsKey(order.Id.ToString()));

@@ -30,7 +30,7 @@ namespace Program.Tests.Plugin
         public void Fiscalization_QuickPayOrdersAreFiscalizedOnce()
         {
             Order paid = null, plain = null, cash = null, known = null;
-            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true, frontSetUp: before =>
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatix_payments"] = true, frontSetUp: before =>
             {
                 paid = before.Front.AddOrder(("Soup", 150, 2), ("Tea", 40, 1));
                 paid.PaymentItems.Add(new PaymentItem { Sum = 34, Type = before.Front.PaymentTypes.Single(t => t.PaymentSystemKey == "PelnoLorDiscount") });
@@ -57,7 +57,7 @@ namespace Program.Tests.Plugin
         [Fact]
         public void Fiscalization_StornoRefundLeavesTheQueueOnlyWhenAccepted()
         {
-            using var stand = new PluginStand(settings => settings["fiscalize_zallatixment"] = true);
+            using var stand = new PluginStand(settings => settings["fiscalize_zallatix_payments"] = true);
             var order = ClosedOrder(stand, stand.QuickPay);
             stand.Front.StornoOrder(order);
             using var worker = Fiscalization();

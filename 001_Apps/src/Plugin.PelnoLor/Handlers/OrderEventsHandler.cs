@@ -122,13 +122,13 @@ namespace Plugin.PelnoLor.App.Handlers
         private void OnOrderStorned((Resto.Front.Api.Data.Orders.IOrder, Guid, Resto.Front.Api.Data.Security.IUser) arg)
         {
             var config = PluginContext.Kernel.Get<Helpers.Config.PluginConfigLoader>().Load(true);
-            if (config?.FiscalizeZallaTixment == true)
+            if (config?.FiscalizeZallaTixPayments == true)
             {
                 // Если оплата была произведена через Яндекс.Пэй, заказ помечается для отправки фискализации возврата.
-                var zallaTixmentTypeId = PluginContext.Operations.GetYandexQuickPayPaymentType()?.Id ?? Guid.Empty;
-                var hasZallaTixment = arg.Item1?.Payments?.Any(x => x.Type.Id == zallaTixmentTypeId) == true;
+                var zallaTixPaymentTypeId = PluginContext.Operations.GetYandexQuickPayPaymentType()?.Id ?? Guid.Empty;
+                var hasZallaTixPayment = arg.Item1?.Payments?.Any(x => x.Type.Id == zallaTixPaymentTypeId) == true;
 
-                if (zallaTixmentTypeId != Guid.Empty && hasZallaTixment)
+                if (zallaTixPaymentTypeId != Guid.Empty && hasZallaTixPayment)
                 {
                     Log.Information("Заказ {Num}:{Id}. Оплата возвращена и заказ помечен как обязательный для отправки фискализации возврата.",
                         arg.Item1.Number,

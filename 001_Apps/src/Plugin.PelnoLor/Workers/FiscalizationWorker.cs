@@ -27,7 +27,7 @@ namespace Plugin.PelnoLor.App.Workers
         /// <summary>
         /// Yandex Сплитование используется как оплата из бонусной программы iiko
         /// </summary>
-        private Guid _zallaTixmentTypeId;
+        private Guid _zallaTixPaymentTypeId;
 
         private Guid _spDiscountTypeId;
 
@@ -44,7 +44,7 @@ namespace Plugin.PelnoLor.App.Workers
             _atolConnectorClient = atolConnectorClient;
             _currentTerminalId = _operationService.GetHostTerminal().Id;
             // Yandex Сплитование используется как оплата из бонусной программы iiko
-            _zallaTixmentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
+            _zallaTixPaymentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
             _spDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
             Start();
         }
@@ -61,7 +61,7 @@ namespace Plugin.PelnoLor.App.Workers
             // Актуально для случаев оформления заказа без бонуса
             _spDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
             // Yandex Сплитование используется как оплата из бонусной программы iiko
-            _zallaTixmentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
+            _zallaTixPaymentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
             var storeId = PluginContext.Kernel.Get<PelnoLorConfigLoader>().Load().StoreDepartmentId;
             var fiscalizeOrders = new List<IOrder>();
 
@@ -221,9 +221,9 @@ namespace Plugin.PelnoLor.App.Workers
         {
             var config = PluginContext.Kernel.Get<PluginConfigLoader>().Load();
             var haveFiscalizePayments = false;
-            if (config.FiscalizeZallaTixment)
+            if (config.FiscalizeZallaTixPayments)
             {
-                haveFiscalizePayments = order.Payments.Any(x => x.Type.Id == _zallaTixmentTypeId);
+                haveFiscalizePayments = order.Payments.Any(x => x.Type.Id == _zallaTixPaymentTypeId);
             }
             return haveFiscalizePayments;
         }

@@ -35,8 +35,8 @@ namespace Plugin.PelnoLor.App.Helpers.Config
         public string PointOfSaleAddress { get; set; }
 
         /// <summary>Send the orders paid with QuickPay, and their refunds, to the Atol connector.</summary>
-        [JsonProperty("fiscalize_zallatixment")]
-        public bool FiscalizeZallaTixment { get; set; }
+        [JsonProperty("fiscalize_zallatix_payments")]
+        public bool FiscalizeZallaTixPayments { get; set; }
 
         [JsonProperty("quickpay_server")]
         public string QuickPayServer { get; set; } = "https://pay.yandex.ru";
