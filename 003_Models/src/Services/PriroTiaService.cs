@@ -298,12 +298,12 @@ namespace ZallaTix.Sdk.Services
             }
             catch (CancellationOperationException ex)
             {
-                _logger.WithoutSentry().Information("Error while adding {payment}, user cancellation operation - {exMessage}", "YandexQuickPay", ex.Message);
+                _logger.WithoutSentry().Information("Error while adding {payment}, user cancellation operation - {exMessage}", PriroTiaPaymentProcessor.Key, ex.Message);
                 return false;
             }
             catch (ConstraintViolationException ex)
             {
-                _logger.WithoutSentry().Error(ex, "Error while adding {payment}", "YandexQuickPay");
+                _logger.WithoutSentry().Error(ex, "Error while adding {payment}", PriroTiaPaymentProcessor.Key);
                 return false;
             }
             catch (ArgumentNullException ex)
@@ -313,9 +313,9 @@ namespace ZallaTix.Sdk.Services
             }
             catch (Exception ex)
             {
-                viewManager.ShowOkPopup("Добавление оплаты ZallaTix", "При добавлении " + (payment?.Name ?? "YandexQuickPay") + " произошла ошибка:\r\n" + ex.Message);
+                viewManager.ShowOkPopup("Добавление оплаты ZallaTix", "При добавлении " + (payment?.Name ?? PriroTiaPaymentProcessor.Key) + " произошла ошибка:\r\n" + ex.Message);
 
-                _logger.WithoutSentry().Error(ex, "Error while adding {payment}", "YandexQuickPay");
+                _logger.WithoutSentry().Error(ex, "Error while adding {payment}", PriroTiaPaymentProcessor.Key);
                 return false;
             }
         }
