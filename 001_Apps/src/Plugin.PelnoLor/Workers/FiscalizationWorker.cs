@@ -29,7 +29,7 @@ namespace Plugin.PelnoLor.App.Workers
         /// </summary>
         private Guid _zallaTixPaymentTypeId;
 
-        private Guid _spDiscountTypeId;
+        private Guid _pelnoLorDiscountTypeId;
 
         private readonly IOperationService _operationService;
         private readonly IAtolConnectorClient _atolConnectorClient;
@@ -45,7 +45,7 @@ namespace Plugin.PelnoLor.App.Workers
             _currentTerminalId = _operationService.GetHostTerminal().Id;
             // Yandex Сплитование используется как оплата из бонусной программы iiko
             _zallaTixPaymentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
-            _spDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
+            _pelnoLorDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
             Start();
         }
 
@@ -59,7 +59,7 @@ namespace Plugin.PelnoLor.App.Workers
         {
             // Обновляем id scам после того как iiko обработала их удаление/создание
             // Актуально для случаев оформления заказа без бонуса
-            _spDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
+            _pelnoLorDiscountTypeId = PluginContext.Operations.GetPelnoLorDiscountPaymentType().Id;
             // Yandex Сплитование используется как оплата из бонусной программы iiko
             _zallaTixPaymentTypeId = _operationService.GetYandexQuickPayPaymentType().Id;
             var storeId = PluginContext.Kernel.Get<PelnoLorConfigLoader>().Load().StoreDepartmentId;
@@ -71,12 +71,11 @@ namespace Plugin.PelnoLor.App.Workers
                          .Where(NotFiscalized) // Еще не фискализировали
                          .Where(HaveFiscalizePayments)); // Наличие оплат, требующих фискализацию
 
-            var queue = fiscalizeOrders;
-            if (queue != null && queue.Any())
+            if (fiscalizeOrders != null && fiscalizeOrders.Any())
             {
-                Logger.Information("На фискализацию будут отправлены заказы: {Orders}", queue.Select(x => $"{x.Number}:{x.Id}"));
+                Logger.Information("На фискализацию будут отправлены заказы: {Orders}", fiscalizeOrders.Select(x => $"{x.Number}:{x.Id}"));
             }
-            foreach (var order in queue)
+            foreach (var order in fiscalizeOrders)
             {
                 try
                 {
@@ -89,7 +88,7 @@ namespace Plugin.PelnoLor.App.Workers
                     }
 
                     // Если SP Discount payment удалили из заказа после calc
-                    if (order.Payments.FirstOrDefault(x => x.Type.Id == _spDiscountTypeId) == null)
+                    if (order.Payments.FirstOrDefault(x => x.Type.Id == _pelnoLorDiscountTypeId) == null)
                     {
                         Logger.Information("Из заказа была вручную удалена скидка из калка, скидки не будут учавствовать в рассчете фискализации");
 
