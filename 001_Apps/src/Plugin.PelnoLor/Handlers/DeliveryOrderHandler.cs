@@ -58,7 +58,7 @@ namespace Plugin.PelnoLor.App.Handlers
                         .GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, phone)).Data.FirstName;
                     deliveryOrder = PluginContext.Operations.GetDeliveryOrderById(deliveryOrder.Id);
                     
-                    Observable.Start(() => deliveryOrder.SetPelnoLorAttributes(deliveryOrder.GetOrderAttributes()));;
+                    Observable.Start(() => deliveryOrder.SetPelnoLorAttributes(deliveryOrder.GetOrderAttributes()));
                     
                     var cookingItems = deliveryOrder.Items.Where(item => !_commentedItems.Contains(item.Id))
                         .Where(item => item is IOrderCookingItem).Cast<IOrderCookingItem>();

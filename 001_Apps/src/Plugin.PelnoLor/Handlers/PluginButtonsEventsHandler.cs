@@ -106,7 +106,7 @@ namespace Plugin.PelnoLor.App.Handlers
                     return;
                 }
                 
-                PluginContext.ViewSession.ShowView((() => PluginConfiguratorView.Generator(arg.Item1)));
+                PluginContext.ViewSession.ShowView(() => PluginConfiguratorView.Generator(arg.Item1));
             }
             catch (Exception e)
             { 
@@ -133,7 +133,7 @@ namespace Plugin.PelnoLor.App.Handlers
                     return;
                 }
                 
-                PluginContext.ViewSession.ShowView((() => PelnoLorConfiguratorView.Generator(arg.Item1)));
+                PluginContext.ViewSession.ShowView(() => PelnoLorConfiguratorView.Generator(arg.Item1));
             }
             catch (Exception e)
             { 
@@ -160,7 +160,7 @@ namespace Plugin.PelnoLor.App.Handlers
                     return;
                 }
 
-                PluginContext.ViewSession.ShowView((() => MtsCashbackConfiguratorView.Generator(arg.Item1)));
+                PluginContext.ViewSession.ShowView(() => MtsCashbackConfiguratorView.Generator(arg.Item1));
             }
             catch (Exception e)
             {
@@ -187,7 +187,7 @@ namespace Plugin.PelnoLor.App.Handlers
                     return;
                 }
 
-                PluginContext.ViewSession.ShowView((() => MtsPremiumConfiguratorView.Generator(arg.Item1)));
+                PluginContext.ViewSession.ShowView(() => MtsPremiumConfiguratorView.Generator(arg.Item1));
             }
             catch (Exception e)
             {
